@@ -1,0 +1,48 @@
+using System;
+using System.Threading.Tasks;
+using Crowd.Alerting.Services;
+using Crowd.Alerting.ViewModels;
+using Xamarin.Forms;
+
+namespace Crowd.Alerting.Pages
+{
+    public partial class CreateAlertPage : BaseContentPage
+    {
+        CreateAlertViewModel ViewModel;
+
+        /// <summary>
+        /// Any exception from loading the categories reaches whoever awaits this call.
+        /// </summary>
+        async Task cid()
+        {
+            await ViewModel.GetAlertCategories();
+        }
+
+        DataTemplate CategoryItemTemplate()
+        {
+            // The factory runs once for each visible cell, so every row gets its own label; one
+            // shared label would end up in only one row.
+            return new DataTemplate(() =>
+            {
+                Label nameLabel = new Label
+                {
+                    TextColor = Constants.Blue,
+                    FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label)),
+                    FontAttributes = FontAttributes.Bold,
+                    HorizontalOptions = LayoutOptions.CenterAndExpand,
+                    HorizontalTextAlignment = TextAlignment.Center
+                };
+                // A string path binds to the row's BindingContext, so each item needs a Name
+                // property or the label stays empty.
+                nameLabel.SetBinding(Label.TextProperty, "Name");
+
+                return new StackLayout
+                {
+                    Margin = new Thickness(10),
+                    HorizontalOptions = LayoutOptions.FillAndExpand,
+                    Children = { nameLabel }
+                };
+            });
+        }
+    }
+}

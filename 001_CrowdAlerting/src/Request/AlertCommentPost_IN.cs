@@ -1,0 +1,15 @@
+using Crowd.Alerting.Models;
+using Crowd.Alerting.Models.Annotations;
+using System;
+
+namespace Crowd.Alerting.Request
+{
+    public class AlertCommentPost_IN : BaseBindingModel
+    {
+        /// <summary>
+        /// Targets the alert by IDAlert, like the forward and reject requests.
+        /// </summary>
+        public Guid IDAlert { get; set; }
+        public string Message { get; set; }
+    }
+}

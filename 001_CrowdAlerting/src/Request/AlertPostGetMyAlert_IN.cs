@@ -1,0 +1,18 @@
+using Crowd.Alerting.Models;
+using Crowd.Alerting.Models.Annotations;
+using Crowd.Alerting.Renderers;
+using Crowd.Alerting.Responses;
+using Crowd.Alerting.Responses.Annotations;
+using Xamarin.Forms;
+
+namespace Crowd.Alerting.Request
+{
+    /// <summary>
+    /// The reply to this request is read as AlertPostGetMyAlert_OUT, with AlertList and a nullable
+    /// Total.
+    /// </summary>
+    public class AlertPostGetMyAlert_IN : BaseBindingModel
+    {
+        public int NJumpElement { get; set; }
+    }
+}

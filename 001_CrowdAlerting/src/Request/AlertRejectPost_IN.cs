@@ -1,0 +1,14 @@
+using Crowd.Alerting.Models;
+using Crowd.Alerting.Models.Annotations;
+using System;
+
+namespace Crowd.Alerting.Request
+{
+    /// <summary>
+    /// Same shape as AlertForwardPost_IN; only the class name differs.
+    /// </summary>
+    public class AlertRejectPost_IN : BaseBindingModel
+    {
+        public Guid IDAlert { get; set; }
+    }
+}

@@ -1,0 +1,18 @@
+using Crowd.Alerting.Models;
+using Crowd.Alerting.Models.Annotations;
+using Crowd.Alerting.Renderers;
+using Crowd.Alerting.Responses;
+using Crowd.Alerting.Responses.Annotations;
+using Xamarin.Forms;
+
+namespace Crowd.Alerting.Request
+{
+    public class Module_SubscribeWithCode_IN : BaseBindingModel
+    {
+        /// <summary>
+        /// Code is a string; IdModule is sent as 0 when never set.
+        /// </summary>
+        public string Code { get; set; }
+        public int IdModule { get; set; }
+    }
+}

@@ -1,0 +1,17 @@
+using Crowd.Alerting.Models;
+using Crowd.Alerting.Models.Annotations;
+using Crowd.Alerting.Renderers;
+using Crowd.Alerting.Responses;
+using Crowd.Alerting.Responses.Annotations;
+using Xamarin.Forms;
+
+namespace Crowd.Alerting.Request
+{
+    public class Notification_SetAllNotificationViewed_IN : BaseBindingModel
+    {
+        /// <summary>
+        /// Free string; null is serialized when it is never set.
+        /// </summary>
+        public string NotificationType { get; set; }
+    }
+}

@@ -1,0 +1,19 @@
+using System;
+using Crowd.Alerting.Models;
+using Crowd.Alerting.Models.Annotations;
+using Crowd.Alerting.Renderers;
+using Crowd.Alerting.Responses;
+using Crowd.Alerting.Responses.Annotations;
+using Xamarin.Forms;
+
+namespace Crowd.Alerting.Request
+{
+    public class ServiceRequest_AddSafeNetLinks : BaseBindingModel
+    {
+        /// <summary>
+        /// Both members are public fields, which Json.NET serializes the same way as properties.
+        /// </summary>
+        public Guid IDUser;
+        public string PhoneUser;
+    }
+}

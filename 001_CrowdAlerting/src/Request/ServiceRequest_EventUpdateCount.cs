@@ -1,0 +1,15 @@
+using Crowd.Alerting.Models;
+using Crowd.Alerting.Models.Annotations;
+using Crowd.Alerting.Websocket;
+
+namespace Crowd.Alerting.Request
+{
+    public class ServiceRequest_EventUpdateCount : BaseBindingModel
+    {
+        /// <summary>
+        /// ValueToAdd is a signed int, so the type allows negative values.
+        /// </summary>
+        public int ValueToAdd { get; set; }
+        public int IdEvent { get; set; }
+    }
+}

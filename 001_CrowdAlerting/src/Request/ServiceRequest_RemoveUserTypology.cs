@@ -1,0 +1,18 @@
+using Crowd.Alerting.Models;
+using Crowd.Alerting.Models.Annotations;
+using Crowd.Alerting.Renderers;
+using Crowd.Alerting.Responses;
+using Crowd.Alerting.Responses.Annotations;
+using Xamarin.Forms;
+
+namespace Crowd.Alerting.Request
+{
+    public class ServiceRequest_RemoveUserTypology : BaseBindingModel
+    {
+        public string IdUser;
+        /// <summary>
+        /// Removal is keyed by IdMonitoringUserTypology, not by the IdMonitoring sent when adding.
+        /// </summary>
+        public int IdMonitoringUserTypology;
+    }
+}

@@ -1,0 +1,14 @@
+using Crowd.Alerting.Models;
+using Crowd.Alerting.Models.Annotations;
+
+namespace Crowd.Alerting.Request
+{
+    public class StripePostCreateStripeSession_IN : BaseBindingModel
+    {
+        public int IdModule { get; set; }
+        /// <summary>
+        /// TrialPeriod is false unless set, since bool has no null.
+        /// </summary>
+        public bool TrialPeriod { get; set; }
+    }
+}

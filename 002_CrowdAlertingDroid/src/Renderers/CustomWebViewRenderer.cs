@@ -1,0 +1,24 @@
+using Xamarin.Forms.Platform.Android;
+using Xamarin.Forms;
+using Crowd.Alerting.Droid.Renderers;
+
+namespace Crowd.Alerting.Droid.Renderers
+{
+    public class CustomWebViewRenderer : WebViewRenderer
+    {
+        protected override void OnElementChanged(ElementChangedEventArgs<WebView> e)
+        {
+            base.OnElementChanged(e);
+
+            if (Control != null)
+            {
+                // Pinch zoom is on but the on-screen zoom buttons are hidden. Wide viewport plus
+                // overview mode fits the page width to the screen on load.
+                Control.Settings.BuiltInZoomControls = true;
+                Control.Settings.DisplayZoomControls = false;
+                Control.Settings.LoadWithOverviewMode = true;
+                Control.Settings.UseWideViewPort = true;
+            }
+        }
+    }
+}

@@ -1,0 +1,82 @@
+using System.Timers;
+using Android.App;
+using Android.Content;
+using Android.OS;
+using Crowd.Alerting.Helpers;
+
+namespace Crowd.Alerting.Droid.Services
+{
+    /// <summary>
+    /// Exported service; OnStartCommand sets up a repeating timer whose handler only writes a debug
+    /// log.
+    /// </summary>
+    [Service(Exported = true, Name = "crowd.Alerting.Droid.Services.LocationService")]
+    public class LocationService : Android.App.Service
+    {
+        static Timer _timer;
+
+        private IBinder binder = new LocalBinder();
+
+        private int TimerTimeout;
+
+        public override IBinder OnBind(Intent intent)
+        {
+            return this.binder;
+        }
+
+        public override void OnCreate()
+        {
+            base.OnCreate();
+        }
+
+        /// <summary>
+        /// The period is read in milliseconds from the "timeout" extra. A null intent, as on a
+        /// sticky restart, falls back to 30000 ms (30 s).
+        /// </summary>
+        public override StartCommandResult OnStartCommand(Intent intent, [Android.Runtime.GeneratedEnum] StartCommandFlags flags, int startId)
+        {
+            base.OnStartCommand(intent, flags, startId);
+
+            var commandResult = StartCommandResult.StickyCompatibility;
+
+            if (intent != null)
+            {
+                this.TimerTimeout = intent.GetIntExtra("timeout", 30000);
+            }
+            else
+            {
+                this.TimerTimeout = 30000;
+            }
+
+
+            _timer = new Timer(this.TimerTimeout);
+            _timer.Elapsed += _timer_Elapsed; //Execute every n second
+
+            _timer.Enabled = true;
+
+            return commandResult;
+        }
+
+        private async void _timer_Elapsed(object sender, ElapsedEventArgs e)
+        {
+            Logger.Debug("IXRANO Timer Elapsed"); 
+        }
+    }
+
+    /// <summary>
+    /// Creates one LocationService on the first getService call and returns that same instance
+    /// afterwards.
+    /// </summary>
+    public class LocalBinder : Binder
+    {
+        LocationService ls;
+
+        public LocationService getService()
+        {
+            if (ls == null)
+                ls = new LocationService();
+            return ls;
+        }
+    }
+
+}
