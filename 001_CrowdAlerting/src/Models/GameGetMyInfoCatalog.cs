@@ -1,4 +1,3 @@
-using Crowd.Alerting.Pages.CustomControls;
 using System;
 
 namespace Crowd.Alerting.Models

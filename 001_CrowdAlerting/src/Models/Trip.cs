@@ -1,5 +1,4 @@
 using System;
-using Crowd.Alerting.Interfaces;
 using Crowd.Alerting.Models.Monitoring;
 using Crowd.Alerting.Services;
 using Xamarin.Forms;

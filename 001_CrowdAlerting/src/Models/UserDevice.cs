@@ -1,5 +1,4 @@
 using System;
-using Crowd.Alerting.Rest;
 
 namespace Crowd.Alerting.Models
 {

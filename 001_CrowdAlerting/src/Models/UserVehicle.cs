@@ -1,4 +1,3 @@
-using Crowd.Alerting.Rest;
 
 namespace Crowd.Alerting.Models
 {

@@ -9,23 +9,11 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Crowd.Alerting.Services;
 using Crowd.Alerting.Helpers;
-using Crowd.Alerting.UserServicePref;
-using Crowd.Alerting.UserService;
-using Crowd.Alerting.Home;
 using Crowd.Alerting.Models;
-using Crowd.Alerting.Chat;
 using Crowd.Alerting.Controls;
-using Crowd.Alerting.Profile;
-using Crowd.Alerting.Droid;
 using static Crowd.Alerting.MainApp;
-using Crowd.Alerting.WebViewInternalBrowser;
 using Plugin.Geolocator;
-using Crowd.Alerting.ZonePeaceAlert;
-using Crowd.Alerting.Onboarding;
-using Crowd.Alerting.Onboarding.AppScope;
 using Xamarin.Forms.Internals;
-using Crowd.Alerting.Alert;
-using Crowd.Alerting.Message;
 using Crowd.Alerting.Renderers;
 
 namespace Crowd.Alerting.Pages

@@ -16,7 +16,6 @@ namespace Crowd.Alerting.Pages
     using Crowd.Alerting.Models;
     using Crowd.Alerting.Controls;
     using Crowd.Alerting.ViewModels;
-    using Crowd.Alerting.Controls.PopUpPages;
     using PanCardView.Processors;
     using FFImageLoading.Transformations;
     #endregion

@@ -1,5 +1,4 @@
 using Crowd.Alerting.Helpers;
-using Crowd.Alerting.Interfaces;
 using Crowd.Alerting.Models;
 using Crowd.Alerting.Renderers;
 using Crowd.Alerting.ViewModels;
@@ -21,17 +20,8 @@ using AlertLocation = Crowd.Alerting.Models.Location;
 using Plugin.Badge.Abstractions;
 using Plugin.Badge;
 using Plugin.Connectivity;
-using Crowd.Alerting.CustomRenderer;
 using Plugin.Battery.Abstractions;
 using Plugin.Battery;
-using Crowd.Alerting.Services.Enum;
-using Crowd.Alerting.Services.DataBase.Models;
-using Crowd.Alerting.Services.DataBase;
-using Crowd.Alerting.Services.Models.Response;
-using Crowd.Alerting.Services.Models.Request;
-using Crowd.Alerting.Services.Utils;
-using Crowd.Alerting.Services.Models;
-using Crowd.Alerting.Attributes;
 
 namespace Crowd.Alerting.Pages
 {

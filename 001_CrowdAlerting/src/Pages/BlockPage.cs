@@ -1,13 +1,5 @@
 using Crowd.Alerting.Helpers;
-using Crowd.Alerting.Interfaces;
-using Crowd.Alerting.Resources.Texts;
 using Crowd.Alerting.Services;
-using Crowd.Alerting.Services.DataBase;
-using Crowd.Alerting.Services.DataBase.Models;
-using Crowd.Alerting.Services.Enum;
-using Crowd.Alerting.Services.Models.Request;
-using Crowd.Alerting.Services.Models.Response;
-using Crowd.Alerting.Services.Utils;
 using Crowd.Alerting.ViewModels;
 using FFImageLoading.Forms;
 using Xamarin.Essentials;

@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 
 using Xamarin.Forms;
 
-using ONE.Models;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
 using Crowd.Alerting.Services;

@@ -1,9 +1,8 @@
 using System;
 using Crowd.Alerting.Controls;
 using Crowd.Alerting.Helpers;
-using Crowd.Alerting.Helpers.Settings;
+using static Crowd.Alerting.Helpers.Settings;
 using Crowd.Alerting.ViewModels;
-using Crowd.Alerting.ViewModels.Base;
 using Xamarin.Forms;
 
 namespace Crowd.Alerting.Pages

@@ -1,8 +1,7 @@
 using Crowd.Alerting.Controls;
 using Crowd.Alerting.Helpers;
-using Crowd.Alerting.Helpers.Settings;
+using static Crowd.Alerting.Helpers.Settings;
 using Crowd.Alerting.ViewModels;
-using Crowd.Alerting.ViewModels.Base;
 using Xamarin.Forms;
 
 namespace Crowd.Alerting.Pages

@@ -4,7 +4,6 @@ using Xamarin.Forms;
 
 using Crowd.Alerting.Models;
 using Crowd.Alerting.ViewModels;
-using Crowd.Alerting.Utilities;
 
 namespace Crowd.Alerting.Pages
 {

@@ -1,11 +1,8 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Crowd.Alerting.Localization;
 using Crowd.Alerting.Helpers;
 using Crowd.Alerting.Models;
-using Crowd.Alerting.Model;
 using Crowd.Alerting.Converter;
-using Crowd.Alerting.Commands;
 using Crowd.Alerting.Controls;
 using Newtonsoft.Json;
 using HtmlLabel.Plugin.Forms;
@@ -30,11 +27,9 @@ using Plugin.Permissions.Abstractions;
 using Plugin.Permissions;
 using Plugin.Geolocator;
 using System.Xml.Serialization;
-using Microsoft.AspNet.SignalR.Client;
 using Plugin.InAppBilling;
 using Plugin.Settings;
 using SkiaSharp;
-using Crowd.Alerting.Interfaces;
 
 using Newtonsoft.Json.Linq;
 using Svg.Skia;

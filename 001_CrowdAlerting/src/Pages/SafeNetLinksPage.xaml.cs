@@ -14,7 +14,7 @@ using System.Threading.Tasks;
 using Crowd.Alerting.Helpers;
 using static Crowd.Alerting.ViewModels.SafenetLinksViewModel;
 using Plugin.Permissions.Abstractions;
-using Crowd.Alerting.Models.Monitoring.MonitoringServiceResponse;
+using static Crowd.Alerting.Models.Monitoring.MonitoringServiceResponse;
 
 namespace Crowd.Alerting.Pages
 {

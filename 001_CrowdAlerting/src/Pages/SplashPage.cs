@@ -5,7 +5,6 @@ using Crowd.Alerting.Controls;
 using Crowd.Alerting.Helpers;
 using Crowd.Alerting.Interface;
 using Crowd.Alerting.Models;
-using Crowd.Alerting.Resources;
 using Crowd.Alerting.Services;
 using Crowd.Alerting.ViewModels;
 using Xamarin.Forms;

@@ -1,5 +1,4 @@
 using Crowd.Alerting.Models;
-using Crowd.Alerting.Models.Annotations;
 using System;
 
 namespace Crowd.Alerting.Request

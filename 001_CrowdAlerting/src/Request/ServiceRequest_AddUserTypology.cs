@@ -1,8 +1,5 @@
 using Crowd.Alerting.Models;
-using Crowd.Alerting.Models.Annotations;
 using Crowd.Alerting.Renderers;
-using Crowd.Alerting.Responses;
-using Crowd.Alerting.Responses.Annotations;
 using Xamarin.Forms;
 
 namespace Crowd.Alerting.Request

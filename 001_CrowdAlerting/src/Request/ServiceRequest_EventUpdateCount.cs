@@ -1,6 +1,4 @@
 using Crowd.Alerting.Models;
-using Crowd.Alerting.Models.Annotations;
-using Crowd.Alerting.Websocket;
 
 namespace Crowd.Alerting.Request
 {

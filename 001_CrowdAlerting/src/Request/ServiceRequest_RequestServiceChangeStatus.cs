@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Crowd.Alerting.Models;
-using Crowd.Alerting.Models.Annotations;
 using Crowd.Alerting.Renderers;
-using Crowd.Alerting.Responses;
-using Crowd.Alerting.Responses.Annotations;
 using Xamarin.Forms;
 
 namespace Crowd.Alerting.Request

@@ -1,5 +1,4 @@
 using Crowd.Alerting.Models;
-using Crowd.Alerting.Models.Annotations;
 
 namespace Crowd.Alerting.Request
 {

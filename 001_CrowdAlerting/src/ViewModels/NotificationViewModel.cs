@@ -1,5 +1,5 @@
 using Crowd.Alerting.Helpers;
-using Crowd.Alerting.Helpers.Logger;
+using static Crowd.Alerting.Helpers.Logger;
 using Crowd.Alerting.Models;
 using Crowd.Alerting.Request;
 using Crowd.Alerting.Services;

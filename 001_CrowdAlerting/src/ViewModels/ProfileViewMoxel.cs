@@ -2,7 +2,6 @@ using Crowd.Alerting.Helpers;
 using Crowd.Alerting.Models;
 using Crowd.Alerting.Models.Monitoring;
 using Crowd.Alerting.Request;
-using Crowd.Alerting.Resources;
 using Crowd.Alerting.Services;
 
 using Newtonsoft.Json;

@@ -1,4 +1,3 @@
-using Crowd.Alerting.Models.Certificate;
 using Crowd.Alerting.Services;
 using Crowd.Alerting.Helpers;
 using System.Collections.Generic;

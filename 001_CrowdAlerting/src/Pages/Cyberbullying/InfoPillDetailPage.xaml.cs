@@ -1,5 +1,4 @@
 using System;
-using Crowd.Alerting.Dependency;
 using Crowd.Alerting.Helpers;
 using Crowd.Alerting.Models;
 using Crowd.Alerting.Services;

@@ -3,7 +3,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 using Plugin.Battery;
-using Crowd.Alerting.App;
 using Crowd.Alerting.Pages.Monitoring;
 
 namespace Crowd.Alerting.Pages.Monitoring

@@ -4,7 +4,6 @@ using Crowd.Alerting.Models;
 using Crowd.Alerting.Models.Monitoring;
 using Crowd.Alerting.Services;
 using Crowd.Alerting.ViewModels;
-using Microsoft.AspNet.SignalR.Client;
 using Plugin.Battery;
 using Plugin.Geolocator;
 using Plugin.SimpleAudioPlayer;

@@ -1,7 +1,6 @@
 using Crowd.Alerting.Controls;
 using Crowd.Alerting.Converter;
 using Crowd.Alerting.Models;
-using Crowd.Alerting.Pages.PopUp;
 using Crowd.Alerting.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

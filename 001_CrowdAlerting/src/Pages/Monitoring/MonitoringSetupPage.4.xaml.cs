@@ -1,11 +1,8 @@
 using Crowd.Alerting.Controls;
-using Crowd.Alerting.Dto.Response;
 using Crowd.Alerting.Helpers;
 using Crowd.Alerting.Models;
 using Crowd.Alerting.Pages.Popup;
-using Crowd.Alerting.Resources;
 using Crowd.Alerting.Services;
-using Crowd.Alerting.Util;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

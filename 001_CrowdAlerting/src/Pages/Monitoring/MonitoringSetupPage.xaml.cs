@@ -1,12 +1,8 @@
 using Crowd.Alerting.Helpers;
-using Crowd.Alerting.Interfaces;
 using Crowd.Alerting.Models;
-using Crowd.Alerting.Models.Alert;
-using Crowd.Alerting.Models.Filter;
 using Crowd.Alerting.Models.Monitoring;
 using Crowd.Alerting.Services;
 using Crowd.Alerting.ViewModels;
-using Crowd.Alerting.Views.Alert;
 using MediaManager;
 using System;
 using System.Collections.ObjectModel;

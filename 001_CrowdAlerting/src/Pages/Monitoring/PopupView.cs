@@ -1,5 +1,5 @@
 using Crowd.Alerting.Helpers;
-using Crowd.Alerting.Helpers.PushObject;
+using static Crowd.Alerting.Helpers.PushObject;
 using Crowd.Alerting.Models;
 using Crowd.Alerting.Services;
 using System.Collections.Generic;

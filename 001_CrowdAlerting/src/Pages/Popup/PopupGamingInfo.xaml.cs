@@ -1,5 +1,4 @@
 using Crowd.Alerting.Models;
-using Crowd.Alerting.Modules.Localize;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

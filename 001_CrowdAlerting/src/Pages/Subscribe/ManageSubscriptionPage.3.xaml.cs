@@ -1,8 +1,4 @@
-using Crowd.Alerting.APIService;
-using Crowd.Alerting.ApiService;
 using Crowd.Alerting.Converter;
-using Crowd.Alerting.PageModel;
-using Crowd.Alerting.Resources;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms.Xaml.Diagnostics;

@@ -1,4 +1,3 @@
-using Crowd.Alerting.Pages.AlertView;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
