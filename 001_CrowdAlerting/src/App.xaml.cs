@@ -46,8 +46,8 @@ namespace Crowd.Alerting
 		public static SAFENETTimer timerUpdateLocation;
 		public static SAFENETTimer timerLoadingMapPoint;
 
-		public static event EventHandler OnSleepHandler;
-		public static event EventHandler OnResumeHandler;
+		public static event VoidEventHandler OnSleepHandler;
+		public static event VoidEventHandler OnResumeHandler;
 
 		public static ILocationManager ServiceLocation;
 
@@ -62,7 +62,7 @@ namespace Crowd.Alerting
 		public static List<AppModule> GroupModule;
 
 		public static int LinksUser;
-		public static List<AlertMapFast> AlertNotification;
+		public static List<AlertMap> AlertNotification;
 
 		public static List<MonitoringConfigCertUser> MonitoringConfigsCertUser;
 		public static List<SafeNetLink> MonitoringLinks;
@@ -182,6 +182,7 @@ namespace Crowd.Alerting
 
 		public static void NotifyClientNewMessage(string messageBody, string messageTitle, string messageType, string messageObject, string messageUser)
 		{
+			Device.BeginInvokeOnMainThread(() => Shared?.NewNotification(messageBody, messageTitle, messageType, messageObject, messageUser));
 		}
 
         #region LOG
@@ -292,7 +293,7 @@ namespace Crowd.Alerting
 
         #region App Working Methods
 
-        void Current_ConnectivityChanged(object sender, ConnectivityChangedEventArgs e)
+        void Current_ConnectivityChanged(object sender, Plugin.Connectivity.Abstractions.ConnectivityChangedEventArgs e)
         {
             if (e.IsConnected)
             {
@@ -317,7 +318,7 @@ namespace Crowd.Alerting
             IsFourground = false;
             if (OnSleepHandler != null)
             {
-                OnSleepHandler(this, EventArgs.Empty);
+                OnSleepHandler();
             }
             base.OnSleep();
 
@@ -333,7 +334,7 @@ namespace Crowd.Alerting
             IsFourground = true;
             if (OnResumeHandler != null)
             {
-                OnResumeHandler(this, EventArgs.Empty);
+                OnResumeHandler();
             }
 
 

@@ -17,4 +17,4 @@ namespace Crowd.Alerting
 /// Parameterless and global; the generic EventHandler&lt;T&gt; used for location updates is
 /// System's, not this.
 /// </summary>
-public delegate void EventHandler();
+public delegate void VoidEventHandler();

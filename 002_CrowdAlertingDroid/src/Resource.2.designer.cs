@@ -6,7 +6,6 @@ namespace Crowd.Alerting.Droid {
     /// <summary>
     ///  Fallback class for resource IDs when no generator is present or active.
     /// </summary>
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "13.2.2.120")]
     public partial class Resource {
         
         public partial class Style {

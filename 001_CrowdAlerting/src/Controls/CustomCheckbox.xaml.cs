@@ -6,7 +6,6 @@ using System.Runtime.CompilerServices;
 
 namespace Crowd.Alerting.Controls
 {
-    [XamlFilePath("Controls/CustomCheckbox.xaml")]
     public partial class CustomCheckbox : Grid
     {
         #region Properties

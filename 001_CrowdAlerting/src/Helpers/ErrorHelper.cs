@@ -11,11 +11,11 @@ namespace Crowd.Alerting.Helpers
             switch (code)
             {
                 case "033":
-                    return Crowd.Alerting.Language.GetStringByKey("ERR_VOUCHER_USED");
+                    return Crowd.Alerting.Helpers.Language.GetStringByKey("ERR_VOUCHER_USED");
                 case "032":
-                    return Crowd.Alerting.Language.GetStringByKey("ERR_VOUCHER_NOTFOUND");
+                    return Crowd.Alerting.Helpers.Language.GetStringByKey("ERR_VOUCHER_NOTFOUND");
                 case "031":
-                    return Crowd.Alerting.Language.GetStringByKey("ERR_NOUSER");
+                    return Crowd.Alerting.Helpers.Language.GetStringByKey("ERR_NOUSER");
             }
             return "";
         }

@@ -411,7 +411,7 @@ namespace Crowd.Alerting.Helpers
 		#endregion
 
 		public static event EventHandler PushTokenDidChange;
-		public static event EventHandler LastPushDidChange;
+		public static event VoidEventHandler LastPushDidChange;
 
 		public static PushObject LastPush
 		{
@@ -436,7 +436,7 @@ namespace Crowd.Alerting.Helpers
 				}
 
 				// Listeners are notified on both set and clear.
-				LastPushDidChange?.Invoke(null, EventArgs.Empty);
+				LastPushDidChange?.Invoke();
 			}
 		}
 		public static bool AlertNoAuthGps

@@ -11,7 +11,7 @@ using Crowd.Alerting.Services;
 using Crowd.Alerting.Helpers;
 using Crowd.Alerting.Models;
 using Crowd.Alerting.Controls;
-using static Crowd.Alerting.MainApp;
+using static Crowd.Alerting.App;
 using Plugin.Geolocator;
 using Xamarin.Forms.Internals;
 using Crowd.Alerting.Renderers;

@@ -6,6 +6,8 @@ namespace Crowd.Alerting.Pages
     {
         private sealed partial class CategoryItemTemplate
         {
+            internal CreateAlertPage root;
+
             /// <summary>
             /// Builds the view for one category cell; bindings resolve against each item's binding
             /// context, so this is called once per realized cell.

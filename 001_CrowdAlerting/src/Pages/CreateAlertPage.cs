@@ -10,6 +10,8 @@ namespace Crowd.Alerting.Pages
     {
         CreateAlertViewModel ViewModel;
 
+        public CreateAlertPage(Action<string> onAlertCreated) : this() { alertCreated = onAlertCreated; }
+
         /// <summary>
         /// Any exception from loading the categories reaches whoever awaits this call.
         /// </summary>
@@ -18,7 +20,7 @@ namespace Crowd.Alerting.Pages
             await ViewModel.GetAlertCategories();
         }
 
-        DataTemplate CategoryItemTemplate()
+        DataTemplate CategoryHeaderTemplate()
         {
             // The factory runs once for each visible cell, so every row gets its own label; one
             // shared label would end up in only one row.
@@ -32,9 +34,9 @@ namespace Crowd.Alerting.Pages
                     HorizontalOptions = LayoutOptions.CenterAndExpand,
                     HorizontalTextAlignment = TextAlignment.Center
                 };
-                // A string path binds to the row's BindingContext, so each item needs a Name
-                // property or the label stays empty.
-                nameLabel.SetBinding(Label.TextProperty, "Name");
+                // A string path binds to the header's BindingContext, the category group, whose
+                // Title is shown.
+                nameLabel.SetBinding(Label.TextProperty, "Title");
 
                 return new StackLayout
                 {

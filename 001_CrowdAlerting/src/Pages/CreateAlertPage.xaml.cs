@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 
 using Xamarin.Forms;
@@ -10,6 +11,9 @@ using Crowd.Alerting.Services;
 using Crowd.Alerting.Controls;
 using Crowd.Alerting.Converter;
 using Xamarin.Essentials;
+using Crowd.Alerting.Helpers;
+using Crowd.Alerting.Models;
+using Crowd.Alerting.ViewModels;
 
 namespace Crowd.Alerting.Pages
 {
@@ -26,12 +30,15 @@ namespace Crowd.Alerting.Pages
         ContentView MessageBoxContentView;
         ContentView LoaderView;
         ActivityIndicator actIndicator;
+        StackLayout pnlVehicleSelect;
+        Label emergencyNumberLbl;
+        Action<string> alertCreated;
 
         public CreateAlertPage()
         {
             InitializeComponent();
 
-            this.slAdditionalInfoPanel.BindingContext = UserService.CurrentUser;
+            BindingContext = ViewModel = new CreateAlertViewModel();
         }
 
         #region Layout
@@ -58,7 +65,7 @@ namespace Crowd.Alerting.Pages
             topBar.SetBinding(TopBar.TitleTopBarProperty, new Binding(".", converter: keyToTString, converterParameter: "Title_CreateAlert"));
 
             // emergency number
-            var emergencyLabel = new Label
+            var emergencyLabel = this.emergencyNumberLbl = new Label
             {
                 FontSize = 10,
                 HorizontalTextAlignment = TextAlignment.Center,
@@ -115,8 +122,8 @@ namespace Crowd.Alerting.Pages
             var categoryGrid = new GridItemView { VerticalOptions = LayoutOptions.FillAndExpand };
             categoryGrid.SetValue(GridItemView.ItemForRowProperty, 3);
             categoryGrid.SetBinding(GridItemView.ItemsSourceProperty, "CategoryList");
-            categoryGrid.SetValue(GridItemView.HeaderTemplateProperty, new DataTemplate(this.CreateCategoryHeader));
-            categoryGrid.SetValue(GridItemView.ItemTemplateProperty, new DataTemplate(this.CreateCategoryItem));
+            categoryGrid.SetValue(GridItemView.HeaderTemplateProperty, this.CategoryHeaderTemplate());
+            categoryGrid.SetValue(GridItemView.ItemTemplateProperty, new DataTemplate(new CategoryItemTemplate { root = this }.LoadDataTemplate));
 
             this.cvSelectAlertCategory = new ContentView
             {
@@ -189,7 +196,7 @@ namespace Crowd.Alerting.Pages
             subCategoryLayout.SetBinding(VisualElement.IsVisibleProperty, new Binding("AlertCategorySelected.SubCategories", converter: (IValueConverter)Application.Current.Resources["VisibleConverter"]));
             subCategoryLayout.SetBinding(BindableLayout.ItemsSourceProperty, "AlertCategorySelected.SubCategories");
             subCategoryLayout.SetDynamicResource(VisualElement.StyleProperty, "StackGray");
-            BindableLayout.SetItemTemplate(subCategoryLayout, new DataTemplate(this.CreateSubCategoryItem));
+            BindableLayout.SetItemTemplate(subCategoryLayout, this.CreateSubCategoryItemTemplate());
             subCategoryPanel.Children.Add(subCategoryLayout);
 
             insertPanel.Children.Add(subCategoryPanel);
@@ -200,7 +207,7 @@ namespace Crowd.Alerting.Pages
             insertPanel.Children.Add(this.slAdditionalInfoPanel);
 
             // vehicle selection
-            var vehiclePanel = new StackLayout { HorizontalOptions = LayoutOptions.FillAndExpand };
+            var vehiclePanel = this.pnlVehicleSelect = new StackLayout { HorizontalOptions = LayoutOptions.FillAndExpand };
             vehiclePanel.SetBinding(VisualElement.IsVisibleProperty, "StolenCategory");
 
             var vehicleCaption = new Label
@@ -462,359 +469,165 @@ namespace Crowd.Alerting.Pages
         #endregion
 
         #region Buttons Events       
-        public void CancelClicked()
+        public void CancelClicked(object sender, EventArgs e)
         {
-            OSAlertsHelper.ClearPage(AlertService.TemporaryAlert);
             Navigation.PopModalAsync();
         }
 
-        public void InsertClicked()
+        public void InsertClicked(object sender, EventArgs e)
         {
             this.ValidateData();
         }
 
         public void UserVehiclesChanged(object sender, EventArgs e)
         {
-            //a user has selected another user vehicle... the content of the VEHICLE INFROMATION FORM must be updated
-            AlertService.TemporaryAlert.Targa = ((UserVehicle)VehiclePicker.SelectedItem).TargaAlfanumerica;
+            //a user has selected another user vehicle: it is sent as the alert's related vehicle on insert
+            pnlVehicleSelect.IsVisible = ViewModel.UserVehicles.Count > 1;
+        }
 
-            slAdditionalInfoPanel.BindingContext = null;
-            slAdditionalInfoPanel.BindingContext = AlertService.TemporaryAlert;
+        void OnItemClick(object sender, EventArgs e)
+        {
+            // the tapped cell carries the category: the insert form is shown for it
+            ViewModel.AlertCategorySelected = (sender as View)?.BindingContext as AlertCategory;
+            ViewModel.EnableInsert = ViewModel.AlertCategorySelected != null;
+            ViewModel.ReBindModel();
+            this.cvSelectAlertCategory.IsVisible = ViewModel.AlertCategorySelected == null;
+            this.cvInsertAlert.IsVisible = ViewModel.AlertCategorySelected != null;
+        }
 
-            base.BindInformativa("", new InformativaModel
-            {
-                Platform = (int)Helpers.InformativePlatform.MOBILE,
-                Lingua = CrowdResources.SelectedLanguage,
-                Tipo = (int)Helpers.InformativeType.STOLEN_VEHICLE_DATA
-            });
+        void SelectSubCategory_Tapped(object sender, EventArgs e)
+        {
+            // one sub category is sent with the alert, so the tapped one replaces the previous choice
+            var subCategory = (sender as View)?.BindingContext as AlertSubCategory;
+            foreach (var item in ViewModel.AlertCategorySelected.SubCategories)
+                item.IsSelected = item == subCategory;
+        }
 
-            pnlVehicleSelect.IsVisible = ((List<UserVehicle>)VehiclePicker.ItemsSource).Count > 1;
+        void BackButton_Tapped(object sender, EventArgs e)
+        {
+            Navigation.PopModalAsync();
+        }
+
+        void TopBar_OnRightItemClicked(object sender, EventArgs e)
+        {
+            App.DoOnboaringPage(Language.GetStringByKey("Title_CreateAlert"), "NEW_ALERT");
         }
         #endregion
 
         #region Miscellaneous       
         async Task UpdateLabelCurrentPosition()
         {
+            this.LoaderView.IsVisible = true;
 
-            if (Device.RuntimePlatform == Device.iOS && base.Body is OSBodyViewModel)
-            {
-                var osBody = (OSBodyViewModel)base.Body;
-                ///58 è la barra di navigazione, 1 è un bordo di sopoortazione
-                this.LoaderView.HeightRequest = base.MainView.Height - osBody.NavigationContainer.Height - 59;
-                this.ContentScroll.HeightRequest = (base.MainView.Height - osBody.NavigationContainer.Height) * 0.4;
-            }
+            //adjust caption
+            this.GetDeviceLocationCaption();
 
-            try
-            {
-                //get location
-                await AlertService.GetLocation();
-
-                if (AlertService.TemporaryAlert.VehicleLocation.GeoPosition != null)
-                {
-                    //find adress of the location
-                    AlertService.TemporaryAlert.VehicleLocation.EnrichWithGeocoderInformation();
-
-                    //adjust caption
-                    this.GetDeviceLocationCaption();
-
-                }
-
-                this.InitializePage();
-
-                this.MainView.BindingContext = null;
-                this.MainView.BindingContext = AlertService.TemporaryAlert;
-
-                /*** INIT DEVICE CAMERA ***/
-                if (CrossMedia.Current.IsTakePhotoSupported)
-                {
-                    Console.WriteLine("No Camera available.");
-                }
-                else
-                {
-                    AlertService.TemporaryAlert.ViewCameraButton = false;
-                }
-                /***********/
-
-            }
-            catch (Exception)
-            {
-                /* retry */
-                this.numRetry = this.numRetry + 1;
-                //after 10 retries show Geopositionig alert and return
-                if (this.numRetry >= 10)
-                {
-                    OSAlertsHelper.ShowAlertDialog(CrowdResources.GetTranslation("TITLE_ALERT_WIND"), CrowdResources.GetTranslation("AlertMessageAcquiringGeoposition"), "Azure_Crowd@");
-                    return;
-                }
-                else
-                {
-                    await this.UpdateLabelCurrentPosition();
-                }
-
-            }
+            await this.InitializePage();
 
             // if we don't have a geoposition we inform the user
-            if (AlertService.TemporaryAlert.VehicleLocation.GeoPosition == null)
+            if (Settings.LastValidLatitude == 0 && Settings.LastValidLongitude == 0)
             {
                 this.LoaderView.IsVisible = false;
                 this.MainView.Opacity = 0.3;
+                this.ShowMessageFail(Language.GetStringByKey("MEX_AlertGPSError"));
                 return;
-            }
-            else
-            {
-                if (AlertService.TemporaryAlert.VehicleLocation.GeoPosition != null)
-                {
-                    this.CheckIsInParking();
-                }
             }
 
             this.LoaderView.IsVisible = false;
             this.MainView.Opacity = 1;
         }
-        void InitializePage()
+        async Task InitializePage()
         {
-            base.ShowOverlay = true;
+            //categories of the current position
+            await this.cid();
 
-            AlertService.TemporaryAlert.MapUrl = "";
-
-            //descrizione tipo evento
-            base.BindInformativa("", new InformativaModel
-            {
-                Platform = (int)Helpers.InformativePlatform.MOBILE,
-                Lingua = CrowdResources.SelectedLanguage,
-                Tipo = (int)Helpers.InformativeType.CATEGORY
-            });
-
-            //descrizione dettaglio evento
-            base.BindInformativa("", new InformativaModel
-            {
-                Platform = (int)Helpers.InformativePlatform.MOBILE,
-                Lingua = CrowdResources.SelectedLanguage,
-                Tipo = (int)Helpers.InformativeType.CATEGORY_DETAIL
-            });
-
-            //descrizione mappa
-            base.BindInformativa("", new InformativaModel
-            {
-                Platform = (int)Helpers.InformativePlatform.MOBILE,
-                Lingua = CrowdResources.SelectedLanguage,
-                Tipo = (int)Helpers.InformativeType.MAP_HELP
-            });
-
-            base.BindInformativa("", new InformativaModel
-            {
-                Platform = (int)Helpers.InformativePlatform.MOBILE,
-                Lingua = CrowdResources.SelectedLanguage,
-                Tipo = (int)Helpers.InformativeType.STOLEN_VEHICLE_DATA
-            });
-
+            //vehicles of the user
+            ViewModel.UserVehicles = new System.Collections.ObjectModel.ObservableCollection<UserVehicle>(await ViewModel.GetUserVehicle(Settings.UserLoggedIn.ID) ?? new List<UserVehicle>());
+            ViewModel.ReBindModel(nameof(ViewModel.ViewUserVeicholSelect));
         }
         void GetDeviceLocationCaption()
         {
-            if (AlertService.TemporaryAlert.VehicleLocation.GeoPosition == null)
-                AlertService.TemporaryAlert.LblCurrentPosition = "";
-            else
-            {
-                AlertService.TemporaryAlert.GetIndirizzoFormatted();
+            ViewModel.LblCurrentPosition = App.LASTAddressText;
 
-                if (string.IsNullOrEmpty(AlertService.TemporaryAlert.LblCurrentPosition))
-                    AlertService.TemporaryAlert.LblCurrentPosition =
-                        $"{AlertService.TemporaryAlert.VehicleLocation.GeoPosition.Coordinates.Latitude}, {AlertService.TemporaryAlert.VehicleLocation.GeoPosition.Coordinates.Longitude}";
-
-
-            }
+            if (string.IsNullOrEmpty(ViewModel.LblCurrentPosition))
+                ViewModel.LblCurrentPosition = $"{Settings.LastValidLatitude}, {Settings.LastValidLongitude}";
         }
-        void ValidateData()
+        async void ValidateData()
         {
-            if (AlertService.TemporaryAlert.VehicleLocation.GeoPosition == null)
+            if (ViewModel.AlertCategorySelected == null)
+                return;
+
+            LoaderView.IsVisible = true;
+            ViewModel.EnableInsert = false;
+
+            var subCategory = ViewModel.AlertCategorySelected.SubCategories?.FirstOrDefault(x => x.IsSelected);
+            var vehicle = VehiclePicker.SelectedItem as UserVehicle;
+
+            string idAlert = await ViewModel.InsertNewAlertItem(Guid.NewGuid().ToString(), Settings.UserLoggedIn.ID,
+                ViewModel.AlertCategorySelected.ID, subCategory?.ID ?? "",
+                Settings.LastValidLongitude, Settings.LastValidLatitude,
+                eTxtDesc.Text ?? "", ViewModel.LblCurrentPosition, ViewModel.SeletedPhoto ?? "",
+                ViewModel.AdditionalInfoValues, false, vehicle?.ID ?? "", ViewModel.PhotoFromCamera);
+
+            LoaderView.IsVisible = false;
+            ViewModel.EnableInsert = true;
+
+            if (string.IsNullOrEmpty(idAlert))
             {
-                this.ShowMessageFail(CrowdResources.GetTranslation("AlertMessageAcquiringGeoposition"), CrowdResources.GetTranslation("TITLE_ALERT_WIND"));
+                this.ShowMessageFail(Language.GetStringByKey("MEX_AlertGPSError"));
                 return;
             }
 
-            /**
-             * if the selected category has sub categories we need to be sure to get a valid selection
-             * where a valid selection is determined by the following rules:
-             *  1) the user must select at least one of the sub categories
-             *  2) the user can select a maximum of two of the subcategories and these two subcategories must not be excluding each other
-             */
-            if (AlertService.TemporaryAlert.AlertCategorySelected.HasSubCategories)
-            {
-                if (AlertService.TemporaryAlert.AlertCategorySelected.SearchDataRestoreFrontiera.Count == 0)
-                {
-                    this.ShowMessageFail(CrowdResources.GetTranslation("InvalidSubCategories"), CrowdResources.GetTranslation("INFO_ALERT_WIND"));
-                    return;
-                }
-                else
-                {
-                    //there is at least 1 subcategorie in the list
+            // the group or zone that takes the alert is told to the caller
+            var closeInfo = await ViewModel.CheckCloseOnAlertCreation(idAlert);
 
-                    if (AlertService.TemporaryAlert.AlertCategorySelected.SearchDataRestoreFrontiera.Count == 2)
-                    {
-                        if (AlertService.TemporaryAlert.AlertCategorySelected.SearchDataRestoreFrontiera[0].MacroCategoria == AlertService.TemporaryAlert.AlertCategorySelected.SearchDataRestoreFrontiera[1].MacroCategoria)
-                        {
-                            this.ShowMessageFail(CrowdResources.GetTranslation("InvalidSubCategories"), CrowdResources.GetTranslation("INFO_ALERT_WIND"));
-                            return;
-                        }
-                    }
-                }
-            }
-
-            if (AlertService.TemporaryAlert.AlertCategorySelected.Codice != "ALTRO")
-            {
-                if (string.IsNullOrEmpty(AlertService.TemporaryAlert.Targa))
-                {
-                    this.ShowMessageFail(CrowdResources.GetTranslation("PLATE_INVALID"));
-                    return;
-                }
-
-                if (!CrowdNumbers.IsPlate(AlertService.TemporaryAlert.Targa))
-                {
-                    this.ShowMessageFail(CrowdResources.GetTranslation("PLATE_INVALID"));
-                    return;
-                }
-            }
-
-            /** codice speciale */
-            if (AlertService.TemporaryAlert.SpecialTag == Helpers.CATEGORY_TAG_SPECIAL)
-            {
-                if (string.IsNullOrEmpty(AlertService.TemporaryAlert.ImagePicked1String64) &&
-                    string.IsNullOrEmpty(AlertService.TemporaryAlert.ImagePicked2String64) &&
-                    string.IsNullOrEmpty(AlertService.TemporaryAlert.ImagePicked3String64))
-                {
-                    this.ShowMessageFail(CrowdResources.GetTranslation("InvalidSpecialAlertPhoto"));
-                    return;
-                }
-            }
-
-            if (!AlertService.TemporaryAlert.IsSupervised && !AlertService.TemporaryAlert.IsPublic)
-            {
-                this.ShowMessageFail(CrowdResources.GetTranslation("AlertMessageNoPublicSupervised"));
-            }
-            else
-            {
-                // a user cannot create a public alert without having filled the chosen vehicle data
-                if (AlertService.TemporaryAlert.IsPublic)
-                {
-                    if (!this.IsVehicleInformationCompleted())
-                    {
-                        OSAlertsHelper.ShowAlertDialogWithResult(
-                            CrowdResources.GetTranslation("TitleIncompleteVehicleInfo"),
-                            CrowdResources.GetTranslation("AskForForceInsertWithIncompleteInfo"),
-                            CrowdResources.GetTranslation("AlertButtonYes"),
-                            CrowdResources.GetTranslation("AlertButtonNo")).ContinueWith(x =>
-                            {
-                                if (x.Result == true) AlertService.InsertInServer();
-                            });
-                        return;
-                    }
-                    //multiple targa raccolto durante il lost&found, da inviare durante la insert in un array separato dalle alert standard
-                    if (AlertService.TemporaryAlert.AlertCategorySelected.Codice == Constants.CATEGORY_LOSTANDFOUND)
-                    {
-                        AlertService.TemporaryAlert.RicercaDati = "true";
-                        AlertService.TemporaryAlert.AdditionalInformation = AlertService.TemporaryAlert.Targa;
-                    }
-                    else
-                    {
-                        //se categoria stoviglie && !isRegistered allora invio  qualunque targa valida
-                        if (AlertService.TemporaryAlert.AlertCategorySelected.Codice == "STOVIGLIE" && !AlertService.OneSafeIsRegistered)
-                        {
-                            //insert di eventi stoviglie da utenti non registrati
-                            AlertService.InsertInServer();
-
-                            return;
-                        }
-
-                        bool __IsCliente = AlertService.TemporaryAlert.AlertCategorySelected.Codice == "CLIENTE" ||
-                                           AlertService.TemporaryAlert.AlertCategorySelected.Codice == "SMCLIENTE";
-
-                        var __cond1 = UserService.CurrentUser.UserVehicles.FindAll(x => AlertService.CompareBetweenPlate(x.TargaAlfanumerica, AlertService.TemporaryAlert.Targa)).Count > 0;
-                        var __cond2 = __IsCliente;
-
-                        if (__cond1 && !__cond2)
-                        {
-                            this.ShowMessageFail(CrowdResources.GetTranslation("UserVehicle_IsYourPlate"));
-                        }
-                        else
-                        {
-                            AlertService.INS_ViaInfrazioniInviate(AlertService.TemporaryAlert);
-                        }
-                    }
-                }
-                else AlertService.InsertInServer();
-            }
+            await Navigation.PopModalAsync();
+            alertCreated?.Invoke(closeInfo?.GroupName ?? "");
         }
-        async void CheckIsInParking()
+        void ShowMessageFail(string message, string title = null)
         {
-            if (this.IsVehicleInParking())
-            {
-                var message = "";
-                switch (AlertService.TemporaryAlert.CarsInSosta)
-                {
-                    case 0: message = CrowdResources.GetTranslation("AlertMessage_InParkNoCarsInIt"); break;
-                    case 1: message = CrowdResources.GetTranslation("AlertMessage_InPark1Car"); break;
-                    default: message = string.Format(CrowdResources.GetTranslation("AlertMessage_InParkCarsOn"), AlertService.TemporaryAlert.CarsInSosta); break;
-                }
-                await OSAlertsHelper.ShowAlertDialogWithResult(CrowdResources.GetTranslation("TITLE_INFO_WIND_ALERT"), message);
-            }
-            else
-            {
-                AlertService.TemporaryAlert.CarsInSosta = 0;
-            }
+            MessageBoxContentView.IsVisible = true;
+            MessageBoxContentView.Content = Monitoring.PopupView.ShowCustomAlert(title ?? Language.GetStringByKey("MEX_AlertTitleError"), message,
+                Language.GetStringByKey("MEX_AlertConfirmOK"), (s, ee) => { MessageBoxContentView.IsVisible = false; }, Constants.LightRed, Constants.White);
         }
 
         #endregion     
-        void ImageClickPhotoActionSheetClicked(object sender, EventArgs e)
+        async void ImageClickPhotoActionSheetClicked(object sender, EventArgs e)
         {
-            AlertService.GetPhoto();
+            if (!CrossMedia.Current.IsTakePhotoSupported)
+            {
+                this.ShowMessageFail(Language.GetStringByKey("MEX_CameraNotAvailable"));
+                return;
+            }
+
+            var photo = await CrossMedia.Current.TakePhotoAsync(new StoreCameraMediaOptions { CompressionQuality = 50 });
+            if (photo == null)
+                return;
+
+            using (var stream = new System.IO.MemoryStream())
+            {
+                photo.GetStream().CopyTo(stream);
+                ViewModel.SeletedPhoto = Convert.ToBase64String(stream.ToArray());
+            }
+            ViewModel.PhotoFromCamera = true;
+            ViewModel.ReBindModel(nameof(ViewModel.ViewPickedPhoto));
         }
 
         void DeletePhotoPicked(object sender, EventArgs e)
         {
-            CrowdResources.KillAperturaCameraPermessoCamera = true;
-
-            var alert = AlertService.TemporaryAlert;
-
-            var id = ((Element)sender).StyleId;
-            switch (id)
-            {
-                case "1":
-                    alert.ImagePicked1 = null;
-                    alert.ImagePicked1String64 = string.Empty;
-                    break;
-                case "2":
-                    alert.ImagePicked2 = null;
-                    alert.ImagePicked2String64 = string.Empty;
-                    break;
-                case "3":
-                    alert.ImagePicked3 = null;
-                    alert.ImagePicked3String64 = string.Empty;
-                    break;
-            }
-
-            this.MainView.BindingContext = null;
-            this.MainView.BindingContext = AlertService.TemporaryAlert;
+            ViewModel.SeletedPhoto = null;
+            ViewModel.PhotoFromCamera = false;
+            ViewModel.ReBindModel(nameof(ViewModel.ViewPickedPhoto));
         }
 
         async void CallNationalEmergengyNumber(object sender, EventArgs e)
         {
-            string staImpostatoNumeroPoliziaLocale = UserService.CurrentUser.ProvinciaPolizia_Telefono == CrowdResources.GetTranslation("LblCurrentPosition_act") ? "110" : UserService.CurrentUser.ProvinciaPolizia_Telefono;
-            string numeroPoliziaDaChiamare = Crowd.Alerting.Helpers.IsThereACallModule() ? staImpostatoNumeroPoliziaLocale : CrowdResources.GetTranslation("LblCurrentPosition_act");
+            // the number shown in the emergency label is dialled
+            string number = string.Concat((emergencyNumberLbl.FormattedText?.ToString() ?? "").Where(char.IsDigit));
 
-            if (emergencyNumberLbl.Text != numeroPoliziaDaChiamare)
+            if (!string.IsNullOrEmpty(number))
             {
-                await Navigation.PushModalAsync(new CallPolice(emergencyNumberLbl.Text));
-            }
-            else
-            {
-                if (Crowd.Alerting.Helpers.IsThereACallModule())
-                {
-                    await Launcher.OpenAsync("tel:" + staImpostatoNumeroPoliziaLocale);
-                }
-                else
-                {
-                    OSAlertsHelper.ShowOKAlert(CrowdResources.GetTranslation("TXT_ERROR"), CrowdResources.GetTranslation("InvalidPhoneNumber"));
-                }
+                await Launcher.OpenAsync("tel:" + number);
             }
         }
     }

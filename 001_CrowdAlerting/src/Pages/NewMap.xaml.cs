@@ -1337,7 +1337,7 @@ namespace Crowd.Alerting.Pages
             });
 #pragma warning restore CS4014
 
-            ShowSearchToolbar(false);
+            ShowSearchToolbar(false, null);
 
             layout = new StackLayout();
             layout.Margin = new Thickness(0, 0, 0, 0);

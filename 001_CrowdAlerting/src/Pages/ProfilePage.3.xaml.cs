@@ -141,7 +141,7 @@ namespace Crowd.Alerting.Pages
                 new Binding(".", converter: (IValueConverter)GetStaticResource("keyToTString"), converterParameter: "PROFILE_GAMING_BTN_Reedem"));
             redeemButton.OnButtonClicked += BtnGamingReedem_Clicked;
             redeemButton.HeightRequest = 50;
-            redeemButton.SetValue(Layout.PaddingProperty, new Thickness(30, 0, 30, 0));
+            redeemButton.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(30, 0, 30, 0));
             redeemButton.VerticalOptions = LayoutOptions.Center;
             redeemButton.HorizontalOptions = LayoutOptions.Center;
             redeemButton.BackColor = (Color)GetStaticResource("PELVATIX_BLUE");

@@ -33,6 +33,7 @@ namespace Crowd.Alerting.Pages
         public ProfilePage(bool goToPoints = false)
         {
             InitializeComponent();
+            BindableLayout.SetItemTemplate(lstRewardLevels, new DataTemplate(CreateRewardLevelView));
             var tabOptions = new List<TabOption>()
             {
                 new TabOption() { Name = Language.GetStringByKey("Profile_TAB_Account"), Key = "PROFILE", IsSelected = !goToPoints },
@@ -81,7 +82,7 @@ namespace Crowd.Alerting.Pages
 
         private async void ChangeLanguage_Clicked(object sender, EventArgs e)
         {
-            if (sender is ImageButton button)
+            if (sender is Xamarin.Forms.ImageButton button)
             {
                 if (button.BindingContext is Languages language)
                 {
@@ -225,7 +226,7 @@ namespace Crowd.Alerting.Pages
         {
             // Only taps on a frame bound to a catalog item are handled. Items that cannot be
             // bought do nothing.
-            if (sender is Frame frame && frame.BindingContext is GameGetMyInfoCatalog catalogItem)
+            if (sender is View frame && frame.BindingContext is GameGetMyInfoCatalog catalogItem)
             {
                 if (catalogItem.CanBeBuyed)
                 {

@@ -38,7 +38,7 @@ namespace Crowd.Alerting.Pages
                 var lstUserTypology = new RepeaterView();
                 lstUserTypology.SetBinding(RepeaterView.ItemsSourceProperty, "UserTypology");
                 lstUserTypology.SetDynamicResource(VisualElement.StyleProperty, "StackGray");
-                lstUserTypology.SetValue(RepeaterView.ItemTemplateProperty, CreateUserTypologyItemTemplate());
+                lstUserTypology.SetValue(RepeaterView.ItemTemplateProperty, new DataTemplate(CreateSafeNetLinkCell));
 
                 var btnAddUserTypology = new Button
                 {

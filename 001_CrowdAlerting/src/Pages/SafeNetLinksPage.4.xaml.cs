@@ -3,14 +3,8 @@ using Xamarin.Forms.Xaml;
 
 namespace Crowd.Alerting.Pages
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class SafeNetLinksPage : BaseContentPage
 	{
-		public SafeNetLinksPage ()
-		{
-            InitializeComponent ();
-		}
-
         /// <summary>
         /// Looks the key up in the page's own resources first and falls back to the application
         /// resources, so a page-level entry overrides an app-wide one with the same key. The

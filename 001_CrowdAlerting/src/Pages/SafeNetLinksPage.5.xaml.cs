@@ -36,14 +36,8 @@ using Svg.Skia;
 
 namespace Crowd.Alerting.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SafeNetLinksPage : BaseContentPage
     {
-        public SafeNetLinksPage()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds the row template for the linked-people list. The factory runs once for each cell
         /// the list creates, so every control and handler below belongs to that one cell and is
@@ -96,7 +90,7 @@ namespace Crowd.Alerting.Pages
                 Grid.SetRow(approveButton, 0);
                 // The approve button appears only for items whose ToApprove is true. Rows that are
                 // already settled keep column 1 empty rather than collapsing it.
-                approveButton.SetBinding(VisualElement.IsVisibleProperty, "ToApprove");
+                approveButton.SetBinding(Xamarin.Forms.VisualElement.IsVisibleProperty, "ToApprove");
                 Grid.SetColumn(approveButton, 1);
                 // Every cell subscribes to the same page handler, so the handler has to work out
                 // the row from the sender or its BindingContext, not from page state.
@@ -124,7 +118,7 @@ namespace Crowd.Alerting.Pages
                     WidthRequest = 20,
                     HeightRequest = 20
                 };
-                statusFrame.SetBinding(VisualElement.BackgroundColorProperty, "ApprovedColor");
+                statusFrame.SetBinding(Xamarin.Forms.VisualElement.BackgroundColorProperty, "ApprovedColor");
                 statusStack.Children.Add(statusFrame);
                 grid.Children.Add(statusStack);
 
@@ -179,7 +173,7 @@ namespace Crowd.Alerting.Pages
         {
             if (Resources != null && Resources.TryGetValue(key, out var value))
                 return value;
-            return Application.Current.Resources[key];
+            return Xamarin.Forms.Application.Current.Resources[key];
         }
     }
 }

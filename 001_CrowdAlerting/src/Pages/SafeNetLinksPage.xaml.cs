@@ -29,6 +29,9 @@ namespace Crowd.Alerting.Pages
         {
             viewModel = new SafenetLinksViewModel();
             InitializeComponent();
+            lstFollowed.ItemTemplate = CreateFollowedUserTemplate();
+            lstFollower.ItemTemplate = CreateLinkItemTemplate();
+            lstConfig.ItemTemplate = CreateConfigItemTemplate();
             BindingContext = viewModel = new SafenetLinksViewModel();
 
             // Runs after the constructor returns, so the page can render with the loader showing

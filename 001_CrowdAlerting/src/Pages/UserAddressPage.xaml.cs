@@ -24,6 +24,7 @@ namespace Crowd.Alerting.Pages
         public UserAddressPage(bool fromProfile, bool fromRegistration)
         {
             InitializeComponent();
+            BindableLayout.SetItemTemplate(lstAddresses, new DataTemplate(LoadAddressItemTemplate));
             BindingContext = ViewModel = new UserAddressViewModel();
             ViewModel.FromRegistration = fromRegistration;
             ViewModel.FromProfile = fromProfile;

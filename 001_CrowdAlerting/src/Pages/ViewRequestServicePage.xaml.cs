@@ -108,7 +108,7 @@ namespace Crowd.Alerting.Pages
 
                 MessageBoxContentView.IsVisible = true;
                 MessageBoxContentView.Content = PopupView.ShowAdditionalRequestService(action,
-                    async (s, ee) =>
+                    async () =>
                     {                        
                         MessageBoxContentView.IsVisible = false;
                         MessageBoxContentView.Content = null;
@@ -116,7 +116,7 @@ namespace Crowd.Alerting.Pages
                         // popup, covers the page while the status changes.
                         await ChangeStatus(action.ActionKey);
                     },
-                    (s, ee) =>
+                    () =>
                     {
                         MessageBoxContentView.IsVisible = false;
                         MessageBoxContentView.Content = null;

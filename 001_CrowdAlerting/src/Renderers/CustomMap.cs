@@ -20,7 +20,7 @@ namespace Crowd.Alerting.Renderers
 
         public event EventHandler<TapEventArgs> Tap;
 
-        public event EventHandler ClickedCustom;
+        public event VoidEventHandler ClickedCustom;
 
         public event EventHandler TapPosition;
 
@@ -37,7 +37,7 @@ namespace Crowd.Alerting.Renderers
             this.SelectedIDPin = IDPin;
             // ClickedCustom is invoked without a null check, so a handler must be attached before
             // ClickOnPin runs.
-            this.ClickedCustom.Invoke(this, EventArgs.Empty);
+            this.ClickedCustom.Invoke();
         }
 
         /// <summary>

@@ -238,7 +238,7 @@ namespace Crowd.Alerting.ViewModels
             }
         }
 
-        public EventHandler BackPage;
+        public VoidEventHandler BackPage;
 
         public bool ViewLoadMore
         {

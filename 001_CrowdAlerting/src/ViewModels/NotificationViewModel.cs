@@ -80,11 +80,11 @@ namespace Crowd.Alerting.ViewModels
         public async Task GetNotificationPaged(string typology)
         {
             // Typology is compared with the enum names; any other value loads nothing.
-            if (typology == NotificationType.COMMUNICATION.ToString())
+            if (typology == NotificationsType.COMMUNICATION.ToString())
             {
                 await GetCommunicationNotificationPaged();
             }
-            else if(typology == NotificationType.ALERT.ToString())
+            else if(typology == NotificationsType.ALERT.ToString())
             {
                 await GetAlertNotificationPaged();
             }
@@ -94,7 +94,7 @@ namespace Crowd.Alerting.ViewModels
         {
             using (var service = new RestService())
             {
-                var response = await service.GetNotificationPaged(NJumpElementCommunication, NotificationType.COMMUNICATION.ToString());
+                var response = await service.GetNotificationPaged(NJumpElementCommunication, NotificationsType.COMMUNICATION.ToString());
 
                 if (response != null)
                 {
@@ -121,7 +121,7 @@ namespace Crowd.Alerting.ViewModels
         {
             using (var service = new RestService())
             {
-                var response = await service.GetNotificationPaged(NJumpElementAlert, NotificationType.ALERT.ToString());
+                var response = await service.GetNotificationPaged(NJumpElementAlert, NotificationsType.ALERT.ToString());
 
                 if (response != null)
                 {

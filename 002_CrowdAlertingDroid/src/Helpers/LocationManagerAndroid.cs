@@ -105,6 +105,7 @@ namespace Crowd.Alerting.Droid.Helpers
                  .AddConnectionCallbacks(ApiClientConnected, ApiClientError)
                  .AddApi(LocationServices.API)
                  .Build();
+                mGoogleApiClient.Connect();
             }
             catch (Exception x)
             {

@@ -2,6 +2,8 @@ using Xamarin.Forms.Platform.Android;
 using Xamarin.Forms;
 using Crowd.Alerting.Droid.Renderers;
 
+[assembly: ExportRenderer(typeof(Crowd.Alerting.Renderers.CustomWebView), typeof(CustomWebViewRenderer))]
+
 namespace Crowd.Alerting.Droid.Renderers
 {
     public class CustomWebViewRenderer : WebViewRenderer

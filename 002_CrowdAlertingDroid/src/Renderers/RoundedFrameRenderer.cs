@@ -9,6 +9,8 @@ using Color = Android.Graphics.Color;
 using Paint = Android.Graphics.Paint;
 using Rect = Android.Graphics.Rect;
 
+[assembly: ExportRenderer(typeof(RoundedFrame), typeof(Crowd.Alerting.Droid.Renderers.RoundedFrameRenderer))]
+
 namespace Crowd.Alerting.Droid.Renderers
 {
     public class RoundedFrameRenderer : FrameRenderer
@@ -53,7 +55,7 @@ namespace Crowd.Alerting.Droid.Renderers
             // is the density. For example, 300 px / 100 units = 3, and a radius of 10 becomes 30
             // px.
             float fraction = (float)(rect.Width() / Element.Width);
-            float cornerRadius = fraction * element.CornerRadius;
+            float cornerRadius = fraction * (float)element.CornerRadius;
 
             canvas.DrawRoundRect(new RectF(rect), cornerRadius, cornerRadius, paint);
 

@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using Android.OS;
 using Crowd.Alerting.Interface;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Crowd.Alerting.Droid.Services.FacebookService))]
+
 namespace Crowd.Alerting.Droid.Services
 {
     /// <summary>

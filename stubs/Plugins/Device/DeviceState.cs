@@ -61,10 +61,22 @@ namespace Stubs.Device
             lock (sync) OpenedUris.Add(what);
         }
 
+        /// <summary>Charge of the battery in percent (Plugin.Battery reads it).</summary>
+        public static int BatteryPercent { get; set; } = 100;
+
+        /// <summary>Number on the app icon's badge (Plugin.Badge writes it; 0 = no badge).</summary>
+        public static int BadgeCount { get; set; }
+
+        /// <summary>Sounds the app played through the speaker (Plugin.SimpleAudioPlayer), bytes of each.</summary>
+        public static List<int> PlayedSounds { get; } = new List<int>();
+
         public static void Reset()
         {
             Latitude = Longitude = null;
             IsConnected = true;
+            BatteryPercent = 100;
+            BadgeCount = 0;
+            PlayedSounds.Clear();
             Contacts.Clear();
             SmsInbox.Clear();
             OpenedUris.Clear();

@@ -9,13 +9,13 @@ namespace Crowd.Alerting.Pages.Monitoring
 {
     public partial class MonitoringFunctionPage : BaseContentPage
     {
-        private DataTemplate LiveLetterTemplate
+        public DataTemplate LiveLetterTemplate
         {
             // Each read of this property builds a new template instance.
             get { return new DataTemplate(() => CreateLetterView(ConfirmedLiveAndLetter)); }
         }
 
-        private DataTemplate LetterEndTemplate
+        public DataTemplate LetterEndTemplate
         {
             get { return new DataTemplate(() => CreateLetterView(BtnConfirmLetterEnd_Clicked)); }
         }

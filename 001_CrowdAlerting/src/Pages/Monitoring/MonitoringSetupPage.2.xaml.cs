@@ -10,6 +10,8 @@ namespace Crowd.Alerting.Pages.Monitoring
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MonitoringSetupPage : BaseContentPage
     {
+        private ContentView MainView, MessageBoxContentView, LoaderView;
+        private ActivityIndicator actIndicator;
         /// <summary>
         /// Resources is assigned first because every helper below looks up its converters through
         /// FindResource.
@@ -247,23 +249,9 @@ namespace Crowd.Alerting.Pages.Monitoring
             };
 
             // Item templates of the choice lists
-            var letterTemplateLoader = new LetterTemplateLoader { root = this };
-            var letterTemplate = new DataTemplate(letterTemplateLoader.LoadDataTemplate);
-            letterTemplateLoader.parentValues = new object[]
-            {
-                letterTemplate, letterFlexLayout, letterListLayout, selectLetterLayout, scrollContentLayout,
-                scrollView, bodyLayout, mainLayout, MainView, rootLayout, this
-            };
-            BindableLayout.SetItemTemplate(letterFlexLayout, letterTemplate);
+            BindableLayout.SetItemTemplate(letterFlexLayout, CreateLetterTemplate());
 
-            var timeTypologyTemplateLoader = new TimeTypologyTemplateLoader { root = this };
-            var timeTypologyTemplate = new DataTemplate(timeTypologyTemplateLoader.LoadDataTemplate);
-            timeTypologyTemplateLoader.parentValues = new object[]
-            {
-                timeTypologyTemplate, timeTypologyFlexLayout, selectTimeTypeLayout, scrollContentLayout,
-                scrollView, bodyLayout, mainLayout, MainView, rootLayout, this
-            };
-            BindableLayout.SetItemTemplate(timeTypologyFlexLayout, timeTypologyTemplate);
+            BindableLayout.SetItemTemplate(timeTypologyFlexLayout, CreateTypologyTimeItemTemplate());
 
             Content = rootLayout;
         }

@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Crowd.Alerting.Pages.Monitoring
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MonitoringSetupPage : BaseContentPage
     {
         public MonitoringSetupPage()

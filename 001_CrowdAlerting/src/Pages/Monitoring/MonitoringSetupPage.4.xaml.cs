@@ -8,17 +8,11 @@ using Xamarin.Forms.Xaml;
 
 namespace Crowd.Alerting.Pages.Monitoring
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MonitoringSetupPage : BaseContentPage
     {
         private FilterGenderPopupPage filterGenderPopupPage;
         private RangeAgePopupPage rangeAgePopupPage;
         private PermissionsPopupPage permissionsPopupPage;
-
-        public MonitoringSetupPage()
-		{
-			InitializeComponent();
-        }
 
         /// <summary>
         /// Builds the tile for one time option. The factory runs once per item, so each tile gets

@@ -12,7 +12,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Crowd.Alerting.Pages.Monitoring
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MonitoringSetupPage : BaseContentPage
     {
         #region PRIVATE

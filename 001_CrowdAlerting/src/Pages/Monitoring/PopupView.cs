@@ -160,7 +160,7 @@ namespace Crowd.Alerting.Pages.Monitoring {
             // idMonitoring is captured when the view is built, so each pop-up always answers for
             // the user it was created for.
             FollowButton.Clicked += (sender, e) => {
-                eventHandler.Execute(item: (idMonitoring, true));
+                eventHandler.Execute((idMonitoring, true));
             };
             grid.Children.Add(FollowButton, 0, 0);
 
@@ -173,7 +173,7 @@ namespace Crowd.Alerting.Pages.Monitoring {
                 BorderWidth = 1
             };
             UnFollowButton.Clicked += (sender, e) => {
-                eventHandler.Execute(item: (idMonitoring, false));
+                eventHandler.Execute((idMonitoring, false));
             };
             grid.Children.Add(UnFollowButton, 1, 0);
 
@@ -526,7 +526,7 @@ namespace Crowd.Alerting.Pages.Monitoring {
         /// buttons. Accepted values are written into the caller's infoValues list as (field key,
         /// text) pairs, so that list must not be null.
         /// </summary>
-        public static StackLayout ShowAdditionalRequestService(MRequestServiceActionAvailable item, EventHandler eHConfirm, EventHandler eHCancel, List<KeyValue<string, string>> infoValues) {
+        public static StackLayout ShowAdditionalRequestService(MRequestServiceActionAvailable item, VoidEventHandler eHConfirm, VoidEventHandler eHCancel, List<KeyValue<string, string>> infoValues) {
             var stackMain = new StackLayout() {
                 Padding = new Thickness(40, 0, 40, 0),
                 Orientation = StackOrientation.Vertical,

@@ -30,13 +30,13 @@ namespace Crowd.Alerting.Pages.Subscribe
         /// Builds the whole page in code. The four full-screen views are added in this order, so
         /// each later one is drawn above the earlier ones and the loader covers everything.
         /// </summary>
-        private void InitializeComponent()
+        private void InitializeLayout()
         {
             var keyToTString = new KeyToTranslationStringConverter();
             var keyToTFormattedString = new KeyToTranslationFormattedStringConverter();
             var base64ToImageConverter = new Base64ToImageConverter();
 
-            var resources = new ResourceDictionary();
+            var resources = Resources;
             resources.Add("keyToTString", keyToTString);
             resources.Add("keyToTFormattedString", keyToTFormattedString);
             resources.Add("base64ToImageConverter", base64ToImageConverter);
@@ -78,10 +78,8 @@ namespace Crowd.Alerting.Pages.Subscribe
 
             var modulesLayout = new StackLayout { Margin = new Thickness(0, 20, 0, 0) };
             modulesLayout.SetBinding(BindableLayout.ItemsSourceProperty, new Binding("AppModules"));
-            var itemTemplate = new AppModuleItemTemplate { root = this };
-            modulesLayout.SetValue(BindableLayout.ItemTemplateProperty, new DataTemplate(itemTemplate.LoadDataTemplate));
-            var emptyTemplate = new AppModulesEmptyTemplate { root = this };
-            modulesLayout.SetValue(BindableLayout.EmptyViewTemplateProperty, new DataTemplate(emptyTemplate.LoadDataTemplate));
+            modulesLayout.SetValue(BindableLayout.ItemTemplateProperty, Resources["SubscriptionTemplate"]);
+            modulesLayout.SetValue(BindableLayout.EmptyViewTemplateProperty, CreateNoItemsTemplate());
             contentStack.Children.Add(modulesLayout);
 
             mainStack.Children.Add(contentStack);

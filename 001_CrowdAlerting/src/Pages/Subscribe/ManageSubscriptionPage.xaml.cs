@@ -27,6 +27,7 @@ namespace Crowd.Alerting.Pages.Subscribe
         public ManageSubscriptionPage()
         {
             InitializeComponent();           
+            InitializeLayout();
 
             BindingContext = ViewModel = new ManageSubscriptionViewModel();
 
@@ -101,7 +102,7 @@ namespace Crowd.Alerting.Pages.Subscribe
         {
             SubscribeContentView.IsVisible = true;
 
-            var frame = sender as Frame;
+            var frame = sender as View;
 
             if (frame != null)
             {
@@ -267,7 +268,7 @@ namespace Crowd.Alerting.Pages.Subscribe
 
         private async void Unsubscrbe_Tapped(object sender, EventArgs e)
         {
-            var frame = sender as Frame;
+            var frame = sender as View;
                        
             if (frame != null)
             {

@@ -1,0 +1,21 @@
+using Crowd.Alerting.Models;
+
+namespace Crowd.Alerting.Request
+{
+    /// <summary>
+    /// The reverse-geocoded address of a position, sent with it to the server.
+    /// </summary>
+    public class ServiceRequest_AddressGeoloc : BaseBindingModel
+    {
+        public string AdminArea { get; set; }
+        public string CountryCode { get; set; }
+        public string CountryName { get; set; }
+        public string FeatureName { get; set; }
+        public string PostalCode { get; set; }
+        public string SubLocality { get; set; }
+        public string Thoroughfare { get; set; }
+        public string SubThoroughfare { get; set; }
+        public string Locality { get; set; }
+        public string SubAdminArea { get; set; }
+    }
+}
