@@ -45,7 +45,7 @@ namespace Stubs.Phone
             if (string.IsNullOrEmpty(serverUrl))
             {
                 serverUrl = $"http://127.0.0.1:{FreePort()}/";
-                phone.server = Stubs.Server.ServerHost.StartAsync(serverUrl.TrimEnd('/')).GetAwaiter().GetResult();
+                phone.server = Crowd.Alerting.Server.ServerHost.StartAsync(serverUrl.TrimEnd('/')).GetAwaiter().GetResult();
             }
             phone.ServerUrl = serverUrl.EndsWith("/") ? serverUrl : serverUrl + "/";
             Environment.SetEnvironmentVariable("CROWD_ALERTING_SERVER", phone.ServerUrl);
@@ -249,7 +249,7 @@ namespace Stubs.Phone
             traySeen = tray.Count;
             foreach (var error in AndroidDevice.UnhandledErrors.Skip(errorsSeen)) Event("app error: " + error.GetType().Name + ": " + error.Message);
             errorsSeen = AndroidDevice.UnhandledErrors.Count;
-            LastScreen = AndroidDevice.InvokeOnUiThread(() => Screen.Render(Application.Current));
+            LastScreen = AndroidDevice.InvokeOnUiThread(() => Screen.Render(Xamarin.Forms.Application.Current));
             var dialogs = AndroidDevice.Dialogs;
             if (dialogs.Count > 0)
             {

@@ -109,8 +109,8 @@ namespace Stubs.Phone
                 case ListView list:
                     Rows(list.ItemsSource, list.ItemTemplate, list, depth);
                     return;
-                case ItemsView items:
-                    Rows(items.ItemsSource, items.ItemTemplate, items, depth);
+                case ItemsView itemsView:
+                    Rows(itemsView.ItemsSource, itemsView.ItemTemplate, itemsView, depth);
                     return;
                 case Image _:
                     if (Tappable((View)e)) Line(depth, "image", e);

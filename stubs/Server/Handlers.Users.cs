@@ -81,6 +81,7 @@ public static partial class Handlers
                 c.S.AddCommunications(u);
             }
             u.SmsCode = c.S.NewSmsCode();
+            u.SmsAttempts = 0;
             c.S.SendSms(norm, c.S.Label("SMS_VerificationCode", u.Lang).Replace("@@CODE@@", u.SmsCode));
             return PhoneView(u);
         };
@@ -90,8 +91,15 @@ public static partial class Handlers
             var phone = c.Str("phoneNumber") ?? c.Str("phone");
             var code = (c.Str("code") ?? "").Trim();
             var u = c.S.UsersByPhone(phone).FirstOrDefault(x => x.SmsCode != null);
-            if (u == null || code.Length != 5 || code != u.SmsCode) return Fail("CODE_WRONG");
+            if (u == null) return Fail("CODE_WRONG");
+            if (code.Length != 5 || code != u.SmsCode)
+            {
+                // After five wrong tries the code is void: a new one must be asked for.
+                if (++u.SmsAttempts >= 5) { u.SmsCode = null; u.SmsAttempts = 0; }
+                return Fail("CODE_WRONG");
+            }
             u.SmsCode = null;
+            u.SmsAttempts = 0;
             u.State = "ACTIVE";
             u.PhoneCode = "";
             u.TokenLogin = c.S.NewToken();

@@ -19,7 +19,9 @@ public static class ServerHost
     public static async Task Main(string[] args)
     {
         var app = Build(args, null);
-        await app.RunAsync();
+        await app.StartAsync();
+        Console.WriteLine("Crowd Alerting stub server listening on " + string.Join(", ", app.Urls));
+        await app.WaitForShutdownAsync();
     }
 
     /// <summary>Starts the server in-process on the given address (e.g. "http://127.0.0.1:5123").

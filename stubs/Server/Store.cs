@@ -38,6 +38,7 @@ public sealed class UserRec
 
     // Kept by the server only.
     [JsonIgnore] public string SmsCode;
+    [JsonIgnore] public int SmsAttempts;
     [JsonIgnore] public bool DownloadParameters, DownloadTranslations, BackgroundGPS = true;
     [JsonIgnore] public int AlertShowLimit = 50;
     [JsonIgnore] public DateTime? FlagPersonalDataProtection, FlagTermsOfUse, FlagLicenseRestriction, FlagNewsletter;
@@ -118,7 +119,7 @@ public sealed class PlaceSeed
         string.Join(" ", new[] { Thoroughfare, SubThoroughfare }.Where(x => !string.IsNullOrEmpty(x))),
         string.Join(" ", new[] { PostalCode, Locality, SubAdminArea }.Where(x => !string.IsNullOrEmpty(x))),
         CountryName }.Where(x => !string.IsNullOrEmpty(x)));
-    public string Label => string.IsNullOrEmpty(Name) ? FormattedAddress : Name + ", " + FormattedAddress;
+    public string Label => string.IsNullOrEmpty(Name) || FormattedAddress.StartsWith(Name) || Name == Locality ? FormattedAddress : Name + ", " + FormattedAddress;
 }
 
 public sealed class GroupServiceSeed
@@ -452,21 +453,24 @@ public sealed class Store
     public PlaceSeed NearestPlace(double lat, double lon) =>
         Places.OrderBy(p => DistanceKm(lat, lon, p.Latitude, p.Longitude)).FirstOrDefault();
 
-    /// <summary>Places whose words all occur in the query's words or vice versa, best match first.</summary>
+    /// <summary>Places matching every word of the query (a word matches the start of a word of the place). A query naming
+    /// a street or a place finds those (street addresses first); a query naming only a town finds the town itself.</summary>
     public List<PlaceSeed> SearchPlaces(string query)
     {
-        static string[] Words(string s) => (s ?? "").ToLowerInvariant()
-            .Split(new[] { ' ', ',', '.', ';', '-', '/' }, StringSplitOptions.RemoveEmptyEntries);
+        static string[] Words(params string[] s) => string.Join(" ", s.Where(x => x != null)).ToLowerInvariant()
+            .Split(new[] { ' ', ',', '.', ';', '-', '/', '\'' }, StringSplitOptions.RemoveEmptyEntries);
         var q = Words(query);
         if (q.Length == 0) return new();
-        return Places.Select(p =>
-            {
-                var text = Words(string.Join(" ", p.Name, p.Thoroughfare, p.SubThoroughfare, p.PostalCode, p.Locality, p.SubAdminArea, p.AdminArea, p.CountryName));
-                int hits = q.Count(w => text.Any(t => t.StartsWith(w)));
-                return (p, hits);
-            })
-            .Where(x => x.hits == q.Length)
-            .OrderBy(x => x.p.Type == "ROOFTOP" ? 0 : 1).ThenBy(x => x.p.Label.Length)
-            .Select(x => x.p).ToList();
+        bool Hit(string w, string[] text) => text.Any(t => t.StartsWith(w));
+        var found = Places.Where(p => q.All(w => Hit(w, Words(p.Name, p.Thoroughfare, p.SubThoroughfare, p.PostalCode, p.Locality, p.SubAdminArea, p.AdminArea, p.CountryName)))).ToList();
+        var streets = found.Where(p =>
+        {
+            var area = Words(p.Locality, p.SubAdminArea, p.AdminArea, p.CountryName);
+            var own = Words(p.Name, p.Thoroughfare, p.SubThoroughfare).Where(w => !area.Contains(w)).ToArray();
+            return p.Type == "ROOFTOP" && q.Any(w => Hit(w, own));
+        }).ToList();
+        var towns = found.Where(p => p.Type != "ROOFTOP").ToList();
+        var list = streets.Count > 0 ? streets : towns.Count > 0 ? towns : found;
+        return list.OrderBy(p => p.Type == "ROOFTOP" ? 0 : 1).ThenBy(p => p.Label.Length).ToList();
     }
 }

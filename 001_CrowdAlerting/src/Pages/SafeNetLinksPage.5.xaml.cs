@@ -32,7 +32,6 @@ using Plugin.Settings;
 using SkiaSharp;
 
 using Newtonsoft.Json.Linq;
-using Svg.Skia;
 
 namespace Crowd.Alerting.Pages
 {
