@@ -42,6 +42,9 @@ namespace Stubs.Phone
             var phone = new PhoneSession();
             if (dataDirectory != null) DeviceState.DataDirectory = dataDirectory;
             Directory.CreateDirectory(DeviceState.DataDirectory);
+            // The app's private files folder (Environment.SpecialFolder.MyDocuments on Android) is the device's folder.
+            Environment.SetEnvironmentVariable("HOME", DeviceState.DataDirectory);
+            Directory.CreateDirectory(Path.Combine(DeviceState.DataDirectory, "Documents"));
             if (string.IsNullOrEmpty(serverUrl))
             {
                 serverUrl = $"http://127.0.0.1:{FreePort()}/";
@@ -193,7 +196,8 @@ namespace Stubs.Phone
                     break;
                 case PinTarget pin:
                     var click = pin.Map.GetType().GetMethod("ClickOnPin");
-                    if (click != null) click.Invoke(pin.Map, new[] { pin.Pin });
+                    var id = pin.Pin.GetType().GetProperty("Id")?.GetValue(pin.Pin)?.ToString();
+                    if (click != null) click.Invoke(pin.Map, new object[] { id });
                     else pin.Pin.GetType().GetMethod("SendMarkerClick")?.Invoke(pin.Pin, null);
                     break;
                 case Row row: TapRow(row); break;
