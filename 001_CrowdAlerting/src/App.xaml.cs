@@ -182,7 +182,13 @@ namespace Crowd.Alerting
 
 		public static void NotifyClientNewMessage(string messageBody, string messageTitle, string messageType, string messageObject, string messageUser)
 		{
-			Device.BeginInvokeOnMainThread(() => Shared?.NewNotification(messageBody, messageTitle, messageType, messageObject, messageUser));
+			// In the background the listener only takes the push (POSITION, LOGOUT, LastPush); the page opens when the
+			// notification is tapped (MainActivity hands it to NewNotification).
+			Device.BeginInvokeOnMainThread(() =>
+			{
+				if (IsFourground) Shared?.NewNotification(messageBody, messageTitle, messageType, messageObject, messageUser);
+				else new CrossPushNotificationListener().OnMessageReceive(new PushObject(messageBody, messageTitle, messageType, messageObject, messageUser), Device.RuntimePlatform);
+			});
 		}
 
         #region LOG

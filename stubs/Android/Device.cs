@@ -186,6 +186,15 @@ namespace Android.App
             return CurrentActivity;
         }
 
+        /// <summary>FCM renews this device's registration token: the new one is kept and the app's service gets OnNewToken.</summary>
+        public static string RenewPushToken()
+        {
+            var token = Guid.NewGuid().ToString("N");
+            lock (sync) File.WriteAllText(Path.Combine(Stubs.Device.DeviceState.DataDirectory, "fcm_token"), token);
+            RunMessagingService(service => service.OnNewToken(token));
+            return token;
+        }
+
         /// <summary>An FCM data message for this device: the app's FirebaseMessagingService gets it on a worker thread.</summary>
         public static void DeliverPush(IDictionary<string, string> data)
         {

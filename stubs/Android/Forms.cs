@@ -198,7 +198,7 @@ namespace Xamarin.Forms.Platform.Android
             this.application = application ?? throw new ArgumentNullException(nameof(application));
             Application.SetCurrentApplication(application);
             platform = new HeadlessPlatform(application);
-            global::Android.App.AndroidDevice.RunOnUiThread(platform.ShowMainPage);
+            platform.ShowMainPage();
         }
 
         protected override void OnCreate(global::Android.OS.Bundle savedInstanceState) { base.OnCreate(savedInstanceState); Moved(Step.Create); }
@@ -293,25 +293,33 @@ namespace Xamarin.Forms.Platform.Android
 
         Page Top => modals.Count > 0 ? modals[modals.Count - 1] : application.MainPage;
 
+        /// <summary>Shows the main page on the next UI turn (as after a layout pass); modals pushed meanwhile stay on top.</summary>
         public void ShowMainPage()
+        {
+            var page = shown = application.MainPage;
+            if (page != null)
+                global::Android.App.AndroidDevice.RunOnUiThread(() => { if (shown == page) Show(page, modals.Count == 0); });
+        }
+
+        // A new main page replaces the old one and its modals (as Platform.SetPage does).
+        void SwitchMainPage()
         {
             if (shown == application.MainPage) return;
             shown?.SendDisappearing();
             foreach (var modal in modals) modal.SendDisappearing();
             modals.Clear();
-            shown = application.MainPage;
-            if (shown != null) Show(shown);
+            ShowMainPage();
         }
 
         // A root page (main page or modal) goes on the screen: its elements get the platform (so they measure and
         // send their pending alerts), it is laid out at the screen size and appears.
-        void Show(Page page)
+        void Show(Page page, bool appear)
         {
             Enable(page);
             if (watched.Add(page))
                 page.DescendantAdded += (s, e) => { Enable(e.Element); Render(e.Element); };
             Layout(page);
-            page.SendAppearing();
+            if (appear) page.SendAppearing();
         }
 
         static void Enable(Element root)
@@ -322,8 +330,9 @@ namespace Xamarin.Forms.Platform.Android
 
         void OnApplicationPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == nameof(Application.MainPage))
-                global::Android.App.AndroidDevice.RunOnUiThread(ShowMainPage);
+            if (e.PropertyName != nameof(Application.MainPage)) return;
+            if (UiThread.IsCurrent) SwitchMainPage();
+            else global::Android.App.AndroidDevice.RunOnUiThread(SwitchMainPage);
         }
 
         static void Layout(Page page)
@@ -385,7 +394,7 @@ namespace Xamarin.Forms.Platform.Android
         {
             Top?.SendDisappearing();
             modals.Add(modal);
-            Show(modal);
+            Show(modal, true);
             return Task.CompletedTask;
         }
 

@@ -35,10 +35,12 @@ namespace Stubs.Phone
         public string LastScreen { get; private set; } = "";
 
         /// <summary>Boots the phone: a device with the data folder given (kept between runs), the server given or
-        /// one started here on a free loopback port, and the app launched from MainActivity.</summary>
-        public static PhoneSession Boot(string serverUrl = null, string dataDirectory = null)
+        /// one started here on a free loopback port, and the app launched from MainActivity (with the intent given, e.g.
+        /// a tray notification's, or as from the launcher).</summary>
+        public static PhoneSession Boot(string serverUrl = null, string dataDirectory = null, Android.Content.Intent launchIntent = null)
         {
-            bootLock.Wait();
+            if (!bootLock.Wait(TimeSpan.FromSeconds(30)))
+                throw new InvalidOperationException("another phone is still running in this process: dispose it first");
             var phone = new PhoneSession();
             if (dataDirectory != null) DeviceState.DataDirectory = dataDirectory;
             Directory.CreateDirectory(DeviceState.DataDirectory);
@@ -53,7 +55,7 @@ namespace Stubs.Phone
             phone.ServerUrl = serverUrl.EndsWith("/") ? serverUrl : serverUrl + "/";
             Environment.SetEnvironmentVariable("CROWD_ALERTING_SERVER", phone.ServerUrl);
             Plugin.Geolocator.CrossGeolocator.ReverseGeocoder = phone.Geocode;
-            AndroidDevice.Launch<Crowd.Alerting.Droid.MainActivity>();
+            AndroidDevice.Launch<Crowd.Alerting.Droid.MainActivity>(launchIntent);
             phone.poller = new Timer(_ => phone.Poll(), null, 300, 300);
             phone.Settle();
             return phone;
@@ -134,6 +136,7 @@ namespace Stubs.Phone
                     break;
                 case "sleep": AndroidDevice.Sleep(); break;
                 case "resume": AndroidDevice.Resume(); break;
+                case "net": DeviceState.SetConnected(parts[1] == "on"); break;
                 case "wait": Settle(double.Parse(parts[1], CultureInfo.InvariantCulture)); return;
                 default: throw new ArgumentException("unknown command: " + parts[0]);
             }
@@ -189,14 +192,15 @@ namespace Stubs.Phone
             {
                 case DialogButton d: AndroidDevice.AnswerDialog(d.Index); break;
                 case Button b: ((IButtonController)b).SendClicked(); break;
+                case ImageButton ib: ((IButtonController)ib).SendClicked(); break;
                 case Switch sw: sw.IsToggled = !sw.IsToggled; break;
                 case CheckBox cb: cb.IsChecked = !cb.IsChecked; break;
                 case Picker p:
-                    Event("choices: " + string.Join(", ", (p.ItemsSource?.Cast<object>() ?? p.Items.Cast<object>()).Select((o, i) => $"{i} {o}")));
+                    Event("choices: " + string.Join(", ", (p.Items.Count > 0 ? p.Items.Cast<object>() : p.ItemsSource?.Cast<object>() ?? Enumerable.Empty<object>()).Select((o, i) => $"{i} {o}")));
                     break;
                 case PinTarget pin:
                     var click = pin.Map.GetType().GetMethod("ClickOnPin");
-                    var id = pin.Pin.GetType().GetProperty("Id")?.GetValue(pin.Pin)?.ToString();
+                    var id = (pin.Pin as Xamarin.Forms.Maps.Pin)?.Id?.ToString();
                     if (click != null) click.Invoke(pin.Map, new object[] { id });
                     else pin.Pin.GetType().GetMethod("SendMarkerClick")?.Invoke(pin.Pin, null);
                     break;

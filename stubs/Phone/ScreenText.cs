@@ -112,9 +112,34 @@ namespace Stubs.Phone
                 case ItemsView itemsView:
                     Rows(itemsView.ItemsSource, itemsView.ItemTemplate, itemsView, depth);
                     return;
-                case Image _:
-                    if (Tappable((View)e)) Line(depth, "image", e);
+                case ImageButton imageButton:
+                    // A picture button (a flag, an icon): named by what its item describes, if anything.
+                    var shown = imageButton.BindingContext?.GetType().GetProperty("Description")?.GetValue(imageButton.BindingContext) as string;
+                    Line(depth, "image button" + (string.IsNullOrEmpty(shown) ? "" : $" \"{Clean(shown)}\""), imageButton);
                     return;
+                case Image _:
+                    if (Tappable((View)e))
+                    {
+                        // An icon says which one it is and shows its badge count, as the user sees them.
+                        var icon = e.GetType().GetProperty("ResourceId")?.GetValue(e) as string;
+                        var badge = e.GetType().GetProperty("BadgeNumber")?.GetValue(e) as int? ?? 0;
+                        Line(depth, "image" + (icon != null ? $" \"{icon}\"" : "") + (badge > 0 ? $" ({badge})" : ""), e);
+                    }
+                    return;
+            }
+            // A tappable layout holding only an icon (a delete bin, say) is tapped as that icon.
+            if (e is Layout && Tappable((View)e) && Texts(e).Count == 0 && Children(e).OfType<Image>().FirstOrDefault() is Image icon1)
+            {
+                Line(depth, $"tap image \"{(icon1.Source as FileImageSource)?.File}\"", (View)e);
+                return;
+            }
+            // A tappable layout holding things tapped on their own (a menu on a dimmed background): both can be tapped.
+            if (e is Layout && Tappable((View)e) && Children(e).Any(HasTappable))
+            {
+                Line(depth, "tap background", (View)e);
+                foreach (var child in Children(e))
+                    Walk(child, depth + 1);
+                return;
             }
             if (e is View v && Tappable(v) && !(e is Layout && Texts(e).Count == 0))
             {
@@ -144,10 +169,14 @@ namespace Stubs.Phone
         static string Display(Picker picker, object item)
         {
             if (item == null) return "";
+            if (item is string text) return text;
             if (picker.ItemDisplayBinding is Binding b && !string.IsNullOrEmpty(b.Path))
                 return item.GetType().GetProperty(b.Path)?.GetValue(item)?.ToString() ?? "";
             return item.ToString();
         }
+
+        static bool HasTappable(Element e) =>
+            (!(e is VisualElement ve) || ve.IsVisible) && ((e is View v && Tappable(v)) || Children(e).Any(HasTappable));
 
         static List<string> Texts(Element e)
         {

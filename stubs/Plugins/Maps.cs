@@ -65,6 +65,12 @@ namespace Xamarin.Forms.Maps
             }
         }
 
+        // Spans are equal by value, so moving to the region already shown changes nothing.
+        public override bool Equals(object obj) => obj is MapSpan other && Center == other.Center && LatitudeDegrees == other.LatitudeDegrees && LongitudeDegrees == other.LongitudeDegrees;
+        public override int GetHashCode() => Center.GetHashCode() ^ LatitudeDegrees.GetHashCode() ^ LongitudeDegrees.GetHashCode();
+        public static bool operator ==(MapSpan left, MapSpan right) => left is null ? right is null : left.Equals(right);
+        public static bool operator !=(MapSpan left, MapSpan right) => !(left == right);
+
         public static MapSpan FromCenterAndRadius(Position center, Distance radius)
         {
             var latDegrees = 2 * radius.Kilometers / KmPerDegree;

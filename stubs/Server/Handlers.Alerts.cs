@@ -10,13 +10,17 @@ public static partial class Handlers
     static readonly string[] ClosedStates = { "managed", "rejected", "closed" };
     static bool IsActive(AlertRec a) => !ClosedStates.Contains(a.State);
     static string Inv(double d) => d.ToString(CultureInfo.InvariantCulture);
-    static string Minutes(DateTime from) => ((int)Math.Max(0, (DateTime.Now - from).TotalMinutes)).ToString(CultureInfo.InvariantCulture);
+    /// <summary>Time since the date as a TimeSpan text ("[d.]hh:mm:ss"), the form Utility.TimeToOpenTextSmall reads.</summary>
+    static string Elapsed(DateTime from) => TimeSpan.FromSeconds(Math.Max(0, (int)(DateTime.Now - from).TotalSeconds)).ToString("c", CultureInfo.InvariantCulture);
 
     static List<object> Descriptions(Store s, string id, bool sub)
     {
         var c = s.Categories.FirstOrDefault(x => x.ID == id) ?? s.Categories.SelectMany(x => x.SubCategories).FirstOrDefault(x => x.ID == id);
         if (c == null) return new();
-        return c.Titles.Select(t => (object)(sub
+        var titles = c.Titles.ToList();
+        if (s.CallerLang != null && !titles.Any(t => LangDesc(t.Key) == s.CallerLang))
+            titles.Add(new(s.CallerLang, c.Titles.GetValueOrDefault("en", c.Name)));
+        return titles.Select(t => (object)(sub
             ? new { ID = c.ID + "-" + t.Key, IDAlertSubCategory = c.ID, IDLanguage = t.Key, Title = t.Value, Description = t.Value, LanguageDescription = LangDesc(t.Key) }
             : new { ID = c.ID + "-" + t.Key, IDAlertCategory = c.ID, IDLanguage = t.Key, Title = t.Value, Description = t.Value, LanguageDescription = LangDesc(t.Key) })).ToList();
         static string LangDesc(string k) => k switch { "it" => "it-IT", "en" => "en-GB", "es" => "es-ES", "fr" => "fr-FR", "de" => "de-DE", _ => k };
@@ -34,7 +38,7 @@ public static partial class Handlers
         a.ID, a.IDAlertCategory, a.IDAlertSubCategory, a.IDUser, a.Longitude, a.Latitude, a.InsertDate, EndDate = a.EndDate ?? default,
         a.Description, a.AlertPhoto, a.Address, nConfirm = a.Checks.Count(x => x.Confirm), nReject = a.Checks.Count(x => !x.Confirm),
         nComment = a.Comments.Count, a.Reliability, CreatorName = s.UserById(a.IDUser)?.DisplayName, CategoryDesc = s.CategoryTitle(a.IDAlertCategory, lang),
-        a.State, TimeToOpen = Minutes(a.InsertDate), CategoryDescription = Descriptions(s, a.IDAlertCategory, false),
+        a.State, TimeToOpen = Elapsed(a.InsertDate), CategoryDescription = Descriptions(s, a.IDAlertCategory, false),
         SubCategoryDescription = Descriptions(s, a.IDAlertSubCategory, true), a.IDRelatedVehicle, a.FromPhoneWithDev,
         TakeInChargeUser = TakenBy(s, a)
     };
@@ -75,7 +79,7 @@ public static partial class Handlers
                      && a.Reliability >= (u?.ReliabilityLevelFilter ?? 0)
                      && Store.DistanceKm(pos.Value.Lat, pos.Value.Lon, a.Latitude, a.Longitude) <= km))
                 .OrderByDescending(a => a.ID == mine).ThenByDescending(a => a.InsertDate)
-                .Take(Math.Max(1, u?.AlertShowLimit ?? 50))
+                .Take(c.S.AlertsShown(u))
                 .Select(a => AlertMapOf(c.S, a)).ToList();
             return list;
         };
@@ -104,14 +108,14 @@ public static partial class Handlers
                 {
                     ID = ++n, IDUser = Guid.TryParse(x.IDUser, out var g) ? g : (Guid?)null, IDAlert = Guid.Parse(a.ID), Created = x.Date,
                     IsConfirmed = x.Confirm, x.Address, Stars = cu?.Reliability ?? 0, CertifiedRoleImage = cu?.Certified?.RoleImage,
-                    CreatorName = cu?.DisplayName, TimeToOpen = Minutes(x.Date)
+                    CreatorName = cu?.DisplayName, TimeToOpen = Elapsed(x.Date)
                 };
             }
             return new
             {
                 lang1 = lang, lang2 = "en-GB",
                 CategoryDescription = c.S.CategoryTitle(a.IDAlertCategory, lang), SubCategoryDescription = c.S.CategoryTitle(a.IDAlertSubCategory, lang),
-                CertifiedRoleImage = creator?.Certified?.RoleImage, CreatorName = creator?.DisplayName, TimeToOpen = Minutes(a.InsertDate),
+                CertifiedRoleImage = creator?.Certified?.RoleImage, CreatorName = creator?.DisplayName, TimeToOpen = Elapsed(a.InsertDate),
                 ID = Guid.Parse(a.ID), IDAlertCategory = Guid.TryParse(a.IDAlertCategory, out var gc) ? gc : (Guid?)null,
                 IDAlertSubCategory = Guid.TryParse(a.IDAlertSubCategory, out var gs) ? gs : (Guid?)null,
                 IDRelatedVehicle = Guid.TryParse(a.IDRelatedVehicle, out var gv) ? gv : (Guid?)null,
@@ -134,7 +138,7 @@ public static partial class Handlers
                     return new
                     {
                         IDAlert = Guid.Parse(a.ID), IDUserApp = Guid.TryParse(x.IDUser, out var g) ? g : (Guid?)null, Created = x.Date, x.Message,
-                        Stars = cu?.Reliability ?? 0, CertifiedRoleImage = cu?.Certified?.RoleImage, CreatorName = cu?.DisplayName, TimeToOpen = Minutes(x.Date)
+                        Stars = cu?.Reliability ?? 0, CertifiedRoleImage = cu?.Certified?.RoleImage, CreatorName = cu?.DisplayName, TimeToOpen = Elapsed(x.Date)
                     };
                 }).ToList(),
                 a.AlertPhoto

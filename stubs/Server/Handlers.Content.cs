@@ -76,12 +76,21 @@ public static partial class Handlers
             r.ID, r.UID, TitleGroupService = r.Service.Name, r.InsertDate, r.StatusKey, Username = requester?.DisplayName,
             Phone = requester?.Phone, r.Note, ComposedAddress = r.Address, Latitude = (decimal)r.Latitude, Longitude = (decimal)r.Longitude,
             Comments = r.Comments.Select(x => new { NameUser = x.Name, InsertDate = x.Date, x.Note }).ToList(),
-            ActionAvailable = isOperator ? ActionsFor(s, r.StatusKey) : new List<JsonNode>()
+            ActionAvailable = isOperator ? ActionsFor(s, r.StatusKey, viewer.Lang) : new List<JsonNode>()
         };
     }
 
-    static List<JsonNode> ActionsFor(Store s, string status) =>
-        (s.Seed["RequestServiceFlow"]?[status] as JsonArray ?? new JsonArray()).Select(a => a!.DeepClone()).ToList();
+    static List<JsonNode> ActionsFor(Store s, string status, string lang = null) =>
+        (s.Seed["RequestServiceFlow"]?[status] as JsonArray ?? new JsonArray()).Select(a =>
+        {
+            var copy = a!.DeepClone();
+            // The choices of a combo field come with their names in the viewer's language.
+            if (lang != null)
+                foreach (var f in (copy["Additional"] as JsonArray) ?? new JsonArray())
+                    foreach (var v in (f!["KeyComboValues"] as JsonArray) ?? new JsonArray())
+                        v!["Name"] = s.Label((string)v["Name"], lang);
+            return copy;
+        }).ToList();
 
     static bool IsOperator(Store s, RequestServiceRec r, UserRec u) => u != null &&
         (r.Service.Operators.Any(p => Store.PhoneDigits(p) == Store.PhoneDigits(u.Phone)) ||
@@ -141,7 +150,7 @@ public static partial class Handlers
             if (c.User.WebinarsViewed.Add(id)) c.User.Points += int.TryParse(c.S.Param("GAME_POINTS_WEBINAR"), out var p) ? p : 5;
             return true;
         };
-        d["GetAllInformationPill"] = d["GetInfoPills"] = c =>
+        d["GetAllInformationPill"] = c =>
         {
             var id = c.Int("idModule");
             if (!ModuleUsable(c, id)) return Fail("MODULE_NOT_ACTIVE");
@@ -185,7 +194,7 @@ public static partial class Handlers
             c.S.StripeSessions[id] = (u.ID, m.ID, trial, DateTime.Now);
             return id;
         };
-        d["UnsubscribeStripe"] = d["UnsubscribeToSubscription"] = c =>
+        d["UnsubscribeStripe"] = c =>
         {
             var u = c.User;
             if (u == null) return NotLogged();

@@ -43,7 +43,7 @@ public static partial class Handlers
         d["GetCoordinateFromAddressZone"] = c => c.S.SearchPlaces(c.Str("address")).Take(5)
             .Select(p => $"{p.Type}|{p.Label}|{Inv(p.Latitude)}|{Inv(p.Longitude)}").ToList();
 
-        d["GetPlacesPredictions"] = d["GetPlacesPredictionsAsync"] =
+        d["GetPlacesPredictions"] =
             c =>
             {
                 var input = c.Str("input") ?? c.Str("text") ?? "";
@@ -73,7 +73,7 @@ public static partial class Handlers
                     status = found.Count > 0 ? "OK" : "ZERO_RESULTS"
                 };
             };
-        d["GetPlaceDetails"] = d["GetInfoByPlaceId"] = c =>
+        d["GetPlaceDetails"] = c =>
         {
             var p = c.S.Places.FirstOrDefault(x => x.PlaceId == (c.Str("placeId") ?? c.Str("id")));
             if (p == null) return new { result = (object)null, status = "NOT_FOUND" };
@@ -85,19 +85,6 @@ public static partial class Handlers
                     geometry = new { location = new { lat = p.Latitude, lng = p.Longitude } }, place_id = p.PlaceId, name = p.Name ?? p.Locality
                 },
                 status = "OK"
-            };
-        };
-        // Reverse geocoding: the gazetteer entry nearest to the point, as ServiceRequest_AddressGeoloc.
-        d["GetAddressFromPosition"] = c =>
-        {
-            var lat = c.Dbl("lat") ?? c.Dbl("latitude"); var lon = c.Dbl("lon") ?? c.Dbl("longitude");
-            if (lat == null || lon == null) return Fail("NO_POSITION");
-            var p = c.S.NearestPlace(lat.Value, lon.Value);
-            return new
-            {
-                AdminArea = p.AdminArea, CountryCode = p.CountryCode, CountryName = p.CountryName, FeatureName = p.Name ?? p.Thoroughfare,
-                PostalCode = p.PostalCode, SubLocality = (string)null, Thoroughfare = p.Thoroughfare, SubThoroughfare = p.SubThoroughfare,
-                Locality = p.Locality, SubAdminArea = p.SubAdminArea
             };
         };
     }

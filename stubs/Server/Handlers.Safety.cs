@@ -62,6 +62,19 @@ public static partial class Handlers
         if (u != null) { u.Latitude = lat; u.Longitude = lon; u.LastPositionDate = DateTime.Now; }
     }
 
+    /// <summary>A check-in left unanswered past the answer time (SAFENET_TRIP_ANSWER_TIME_TIMER) is a missed answer:
+    /// the trip turns MISSING_RESPONSE and the followers are warned once.</summary>
+    static void CheckMissedAnswers(Store s)
+    {
+        var answer = int.TryParse(s.Param("SAFENET_TRIP_ANSWER_TIME_TIMER"), out var a) ? a : 60;
+        foreach (var t in s.Trips.Where(t => t.Complete == null && t.DateNextConfirmation != null && t.Status != "MISSING_RESPONSE"
+                     && t.Status != "ALARM" && DateTime.Now > t.DateNextConfirmation.Value.AddSeconds(answer)).ToList())
+        {
+            t.Status = "MISSING_RESPONSE";
+            TripAlarm(s, t, "PUSH_MONITORING_NORESPONSE");
+        }
+    }
+
     /// <summary>An error on the trip: MONITORING_ALERT to the followers who accepted, MONITORING_ERROR (a request to
     /// follow) to the linked users not asked yet when the config notifies only on errors.</summary>
     static void TripAlarm(Store s, TripRec t, string reasonKey)
@@ -184,7 +197,6 @@ public static partial class Handlers
             if (u == null) return NotLogged();
             var req = c.Obj("configuration") ?? c.Obj("cfg") ?? c.Obj("createMonitoring");
             if (req == null) return Fail("CONFIG_NOT_FOUND");
-            var opts = Store.ReadOptions;
             int idCfg = (int?)req.FirstOrDefault(p => p.Key.Equals("IDMonitoringConfig", StringComparison.OrdinalIgnoreCase)).Value ?? 0;
             var code = (string)req.FirstOrDefault(p => p.Key.Equals("Code", StringComparison.OrdinalIgnoreCase)).Value;
             var time = (int?)req.FirstOrDefault(p => p.Key.Equals("Time", StringComparison.OrdinalIgnoreCase)).Value;
@@ -223,6 +235,7 @@ public static partial class Handlers
         };
         d["UpdateMonitoring"] = c =>
         {
+            CheckMissedAnswers(c.S);
             var u = c.User;
             if (u == null) return NotLogged();
             var req = c.Obj("upd") ?? c.Obj("updateMonitoring") ?? c.Obj("update");
@@ -273,6 +286,7 @@ public static partial class Handlers
             .Select(t => TripOf(c.S, t, c.User)).ToList();
         d["GetMonitoringById"] = c =>
         {
+            CheckMissedAnswers(c.S);
             if (c.User == null) return NotLogged();
             return visible(c, c.Int("idMonitoring")) is { } t ? TripOf(c.S, t, c.User) : Fail("TRIP_NOT_FOUND");
         };
@@ -284,7 +298,7 @@ public static partial class Handlers
             if (t.Complete == null) t.Followers[c.User.ID] = c.Bool("confirm") ? "ACTIVE" : "REFUSED";
             return followed(c);
         };
-        d["GetFollowedMonitoring"] = c => c.User == null ? NotLogged() : followed(c);
+        d["GetFollowedMonitoring"] = c => { CheckMissedAnswers(c.S); return c.User == null ? NotLogged() : followed(c); };
         d["CloseFollowMonitoring"] = c =>
         {
             if (c.User == null) return NotLogged();
@@ -311,6 +325,7 @@ public static partial class Handlers
         };
         d["GetActiveMonitoring"] = c =>
         {
+            CheckMissedAnswers(c.S);
             if (c.User == null) return NotLogged();
             var own = c.S.Trips.FirstOrDefault(t => t.IDUser == c.User.ID && t.Complete == null);
             return new { Monitoring = own == null ? null : TripOf(c.S, own, c.User), FollowedMonitoring = followed(c) };

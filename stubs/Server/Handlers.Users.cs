@@ -130,7 +130,7 @@ public static partial class Handlers
         d["UpdateUserDownloadTranslations"] = flag((u, c) => u.DownloadTranslations = c.Bool("flag"));
         d["UpdateUserDownloadParameters"] = flag((u, c) => u.DownloadParameters = c.Bool("flag"));
         d["UpdateUserLanguage"] = flag((u, c) => u.Lang = c.Str("lang") ?? c.Str("language") ?? c.Header("X-Lang") ?? u.Lang);
-        d["UpdateUserShowAlertLimit"] = flag((u, c) => u.AlertShowLimit = Math.Max(1, c.Int("alertLimit", u.AlertShowLimit)));
+        d["UpdateUserShowAlertLimit"] = flag((u, c) => u.AlertShowLimit = Math.Clamp(c.Int("alertLimit", u.AlertShowLimit), 0, 3));
         d["UpdateUserAdaptiveGPSSBackground"] = flag((u, c) => u.BackgroundGPS = c.Bool("backgroundGPS"));
         d["SetAlreadyRateApp"] = flag((u, c) => u.AlreadyRateApp = true);
         d["UpdateUserFlag"] = flag((u, c) =>
@@ -193,8 +193,8 @@ public static partial class Handlers
             u.FlagNewsletter = c.Date("FlagNewsletter") ?? u.FlagNewsletter;
             return AppUser(u);
         };
-        d["SetAddressEmailUser"] = d["SetAddressInformations"] = setInfo(false);
-        d["SetInfoUser"] = d["UpdateUserProfile"] = setInfo(true);
+        d["SetAddressEmailUser"] = setInfo(false);
+        d["SetInfoUser"] = setInfo(true);
         d["CheckUserNameUnique"] = c =>
         {
             var un = c.Str("username") ?? c.Str("userName");
@@ -211,7 +211,7 @@ public static partial class Handlers
             if (idUser != null && c.User == null) idUser = null; // only the logged-in caller may bind a device to itself
             var dev = c.S.Devices.FirstOrDefault(x => x.DeviceToken == token);
             if (dev == null) c.S.Devices.Add(dev = new DeviceRec { DeviceToken = token });
-            dev.IDUser = idUser ?? dev.IDUser;
+            dev.IDUser = idUser; // a device registered by nobody logged in gets no user's pushes
             dev.OperativeSystem = c.Header("X-OS") ?? "Android";
             dev.IsDeleted = false;
             dev.UpdateDate = DateTime.Now;
@@ -255,7 +255,7 @@ public static partial class Handlers
         {
             var os = c.Str("os") ?? "Android";
             var min = c.S.Param(os.Equals("iOS", StringComparison.OrdinalIgnoreCase) ? "MIN_VERSION_IOS" : "MIN_VERSION_ANDROID") ?? "0";
-            var have = c.Str("version") ?? "0";
+            var have = (c.Str("version") ?? "0").Split('(')[0]; // the app sends "name(code)", e.g. "1.0.0(10000)"
             return Version.TryParse(Pad(have), out var h) && Version.TryParse(Pad(min), out var m) && h < m ? min : "";
             static string Pad(string v) => v.Count(ch => ch == '.') == 0 ? v + ".0" : v;
         };

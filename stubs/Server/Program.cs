@@ -85,6 +85,17 @@ public static class ServerHost
                 return Json(list);
             }
         });
+        // The phone's platform geocoder: the gazetteer places nearest to the point (within 30 km), nearest first.
+        app.MapGet("/_device/geocode", (double lat, double lon) =>
+        {
+            lock (store.Sync)
+                return Json(store.Places.Select(p => (p, d: Store.DistanceKm(lat, lon, p.Latitude, p.Longitude))).Where(x => x.d <= 30)
+                    .OrderBy(x => x.d).Take(3).Select(x => new
+                    {
+                        x.p.Thoroughfare, x.p.SubThoroughfare, x.p.PostalCode, x.p.Locality, x.p.CountryName, x.p.AdminArea, x.p.CountryCode,
+                        FeatureName = x.p.Name ?? x.p.Thoroughfare ?? x.p.Locality, SubLocality = (string)null, x.p.SubAdminArea
+                    }).ToList());
+        });
         app.MapGet("/_device/log", () => { lock (store.Sync) return Json(store.Logs); });
         app.MapGet("/_device/mail", () => { lock (store.Sync) return Json(store.Mails); });
 
@@ -140,6 +151,7 @@ public static class ServerHost
         lock (store.Sync)
         {
             var call = new Call(store, http, body);
+            store.CallerLang = call.Header("X-Lang") ?? call.Lang;
             try
             {
                 var r = h(call);

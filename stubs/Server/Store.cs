@@ -40,7 +40,7 @@ public sealed class UserRec
     [JsonIgnore] public string SmsCode;
     [JsonIgnore] public int SmsAttempts;
     [JsonIgnore] public bool DownloadParameters, DownloadTranslations, BackgroundGPS = true;
-    [JsonIgnore] public int AlertShowLimit = 50;
+    [JsonIgnore] public int AlertShowLimit = 2; // a level 0..3, see ALERT_SHOW_LIMITS
     [JsonIgnore] public DateTime? FlagPersonalDataProtection, FlagTermsOfUse, FlagLicenseRestriction, FlagNewsletter;
     [JsonIgnore] public bool? AlreadyRateApp;
     [JsonIgnore] public string Address, ShortName, AdminArea1, AdminArea2, AdminArea3, Locality, Neighborhood, Country;
@@ -269,6 +269,8 @@ public sealed class EventRec
 public sealed class Store
 {
     public readonly object Sync = new();
+    /// <summary>The language of the call being answered (set under Sync): titles missing in it fall back to English.</summary>
+    public string CallerLang;
     public readonly JsonObject Seed;
     public readonly List<UserRec> Users = new();
     public readonly List<DeviceRec> Devices = new();
@@ -428,6 +430,13 @@ public sealed class Store
     }
 
     public string Param(string key) => (Seed["Parameters"] as JsonArray)?.FirstOrDefault(p => (string)p!["ParameterKey"] == key)?["ParameterValue"]?.GetValue<string>();
+
+    /// <summary>How many alerts the map shows for the user's level (UserResourcers.AlertShowLimit, 0..3).</summary>
+    public int AlertsShown(UserRec u)
+    {
+        var levels = (Param("ALERT_SHOW_LIMITS") ?? "10|25|50|100").Split('|').Select(x => int.TryParse(x, out var n) ? n : 50).ToArray();
+        return levels[Math.Clamp(u?.AlertShowLimit ?? 2, 0, levels.Length - 1)];
+    }
 
     public string Label(string key, string lang)
     {

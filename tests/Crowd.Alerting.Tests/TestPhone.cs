@@ -42,10 +42,11 @@ namespace Crowd.Alerting.Tests
         public string Screen { get; private set; }
         public string Number { get; private set; }
 
-        public TestPhone(string dataDirectory = null)
+        public TestPhone(string dataDirectory = null, Android.Content.Intent launchIntent = null)
         {
+            if (dataDirectory == null) DeviceState.Reset(); // a new device: no SMS, location or opened URIs of an earlier test
             dataDirectory ??= Path.Combine(Path.GetTempPath(), "crowd-tests", Guid.NewGuid().ToString("N"));
-            Session = PhoneSession.Boot(TestServer.Url, dataDirectory);
+            Session = PhoneSession.Boot(TestServer.Url, dataDirectory, launchIntent);
             Screen = Session.Output();
         }
 

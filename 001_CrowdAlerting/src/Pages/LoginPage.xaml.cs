@@ -28,7 +28,7 @@ namespace Crowd.Alerting.Pages
             var prefix = App.AllPhonePrefixes?.FirstOrDefault(x => !string.IsNullOrEmpty(x.LangCode) && lang.StartsWith(x.LangCode, StringComparison.OrdinalIgnoreCase))
                          ?? App.AllPhonePrefixes?.FirstOrDefault();
             if (prefix != null)
-                pickerPrefix.SelectedItem = prefix;
+                pickerPrefix.SelectedIndex = App.AllPhonePrefixes.IndexOf(prefix);
 
             // A code was already sent to this number (the app was closed while waiting for it).
             if (!Settings.IsLoggedIn && Settings.LoginAction == "SMS" && !string.IsNullOrEmpty(Settings.TelephoneNumber))
@@ -98,6 +98,8 @@ namespace Crowd.Alerting.Pages
             }
             // Registers the push token for the user who just signed in.
             PushHelper.Shared.Settings_PushTokenDidChange(true);
+            // The user's settings and consents, loaded as the splash loads them on each start.
+            await App.Check2();
 
             // Then on as the splash page does for a signed-in user.
             if (!Settings.PersonalInfoAlreadySet && await UserAddressIsNeeded())

@@ -134,7 +134,7 @@ namespace Crowd.Alerting.Pages
                 }
                 else
                 {
-                    string appParametersJson = ISaveLoadFileShared.LoadFile("ixraNoParameters");
+                    string appParametersJson = ISaveLoadFileShared.LoadFile("1SafeParameters");
                     if (!string.IsNullOrEmpty(appParametersJson))
                     {
                         lblRegister.FormattedText = App.LanguageDownload("Reload", "Parameters");
@@ -164,7 +164,7 @@ namespace Crowd.Alerting.Pages
                 }
                 else
                 {
-                    string translationsJSON = ISaveLoadFileShared.LoadFile("ixraNoLanguages");
+                    string translationsJSON = ISaveLoadFileShared.LoadFile("1SafeLanguages");
                     if (!string.IsNullOrEmpty(translationsJSON))
                     {
                         lblRegister.FormattedText = App.LanguageDownload("Reload", "Languages");
@@ -176,7 +176,7 @@ namespace Crowd.Alerting.Pages
                         await ViewModel.GetAllLanguages();
                     }
 
-                    string phonePrefixJSON = ISaveLoadFileShared.LoadFile("ixraNoPhonePrefix");
+                    string phonePrefixJSON = ISaveLoadFileShared.LoadFile("1SafePhonePrefix");
                     if (!string.IsNullOrEmpty(phonePrefixJSON))
                     {
                         lblRegister.FormattedText = App.LanguageDownload("Reload", "PhonePrefix");
@@ -188,7 +188,7 @@ namespace Crowd.Alerting.Pages
                         await ViewModel.GetAllPhonePrefixes();
                     }
 
-                    string languageJSON = ISaveLoadFileShared.LoadFile("ixraNoTranslations");
+                    string languageJSON = ISaveLoadFileShared.LoadFile("1SafeTranslations");
                     if (!string.IsNullOrEmpty(languageJSON))
                     {
                         lblRegister.FormattedText = App.LanguageDownload("Reload", "Labels");
@@ -216,7 +216,7 @@ namespace Crowd.Alerting.Pages
                 }
                 else
                 {
-                    string resourcesJSON = ISaveLoadFileShared.LoadFile("ixraNoResources");
+                    string resourcesJSON = ISaveLoadFileShared.LoadFile("1SafeResources");
                     if (!string.IsNullOrEmpty(resourcesJSON))
                     {
                         lblRegister.FormattedText = App.LanguageDownload("Reload", "Resources");
@@ -227,7 +227,7 @@ namespace Crowd.Alerting.Pages
                         lblRegister.FormattedText = App.LanguageDownload("Download", "Resources");
                         await ViewModel.GetAllResources();
                     }
-                    string categoriesJSON = ISaveLoadFileShared.LoadFile("ixraNoCategories");
+                    string categoriesJSON = ISaveLoadFileShared.LoadFile("1SafeCategories");
                     if (!string.IsNullOrEmpty(categoriesJSON))
                     {
                         lblRegister.FormattedText = App.LanguageDownload("Reload", "Categories");

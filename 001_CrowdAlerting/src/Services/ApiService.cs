@@ -61,11 +61,11 @@ namespace Crowd.Alerting.Services
 
         public Task<ApiResponse<AlertCheckPost_OUT>> AlertCheck(AlertCheckPost_IN request) => Post<AlertCheckPost_OUT>(request);
 
-        public Task<ApiResponse<bool>> Comment(AlertCommentPost_IN request) => Post<bool>(request);
+        public Task<ApiResponse<AlertCheckPost_OUT>> Comment(AlertCommentPost_IN request) => Post<AlertCheckPost_OUT>(request);
 
-        public Task<ApiResponse<bool>> Forward(AlertForwardPost_IN request) => Post<bool>(request);
+        public Task<ApiResponse<AlertCheckPost_OUT>> Forward(AlertForwardPost_IN request) => Post<AlertCheckPost_OUT>(request);
 
-        public Task<ApiResponse<bool>> Reject(AlertRejectPost_IN request) => Post<bool>(request);
+        public Task<ApiResponse<AlertCheckPost_OUT>> Reject(AlertRejectPost_IN request) => Post<AlertCheckPost_OUT>(request);
 
         public Task<ApiResponse<AlertCategoryGetAll_OUT>> GetAllAlertCategory() => Post<AlertCategoryGetAll_OUT>(null);
 

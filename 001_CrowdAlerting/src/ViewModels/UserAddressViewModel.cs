@@ -218,6 +218,9 @@ namespace Crowd.Alerting.ViewModels
                 return false;
             if (response.Data != null)
                 UserFromApi = response.Data;
+            // The stored user keeps the e-mail just set (the profile's mail switch reads it).
+            var user = Settings.UserLoggedIn;
+            if (user != null) { user.Email = Email; Settings.UserLoggedIn = user; }
             return true;
         }
 

@@ -133,6 +133,11 @@ namespace Crowd.Alerting.Pages.Monitoring
 
         private async Task ClosePage()
         {
+            // As MonitoringFunctionPage.ClosePage: the service started in Inizialize ends with the page.
+            if (Device.RuntimePlatform == "Android")
+            {
+                DependencyService.Get<IForegroundService>().StopService1SAFENET();
+            }
             await Navigation.PopModalAsync();
         }
 

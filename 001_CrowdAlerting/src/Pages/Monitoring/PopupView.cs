@@ -610,6 +610,7 @@ namespace Crowd.Alerting.Pages.Monitoring {
                     picker = new Picker() {
                         HorizontalOptions = LayoutOptions.FillAndExpand,
                         VerticalOptions = LayoutOptions.CenterAndExpand,
+                        ItemDisplayBinding = new Binding("Name"),
                     };
                     picker.SelectedIndexChanged += (se, e) => {
                         PickerChanged(infoValues, se, aiItem);

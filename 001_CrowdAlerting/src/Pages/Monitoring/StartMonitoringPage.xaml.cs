@@ -1,4 +1,7 @@
 using System;
+using System.Linq;
+using Crowd.Alerting.Helpers;
+using Crowd.Alerting.Models;
 using Crowd.Alerting.Models.Monitoring;
 using Crowd.Alerting.ViewModels;
 using Xamarin.Forms.Xaml;
@@ -27,12 +30,29 @@ namespace Crowd.Alerting.Pages.Monitoring
             lblTitleInfo.Text = config?.TitleInfo ?? "";
             lblDescriptionInfo.Text = config?.DescriptionInfo ?? "";
             ViewModel.ReBindModel("");
+            lblLinks.IsVisible = config?.NotifyTo == MonitoringConfigApp.NotifiyToValues.LINK.ToString();
         }
 
-        private void Start_Clicked(object sender, EventArgs e)
+        private async void Start_Clicked(object sender, EventArgs e)
         {
-            if (monitoringConfig != null)
-                App.DoMonitoringConfigPage(monitoringConfig, ViewModel.TitleMonitoring);
+            if (monitoringConfig == null)
+                return;
+            // As in MonitoringConfigPage: a trip followed by trusted contacts needs an approved link
+            // where the user is followed, unless a MONITOR role or a console follows it.
+            if (monitoringConfig.NotifyTo == MonitoringConfigApp.NotifiyToValues.LINK.ToString() && !monitoringConfig.EnableConsole
+                && !(monitoringConfig.ConfigRoles?.Any(x => x.Typology == MonitoringConfigRoleApp.TipologyValues.MONITOR.ToString()) ?? false)
+                && !(App.MonitoringLinks?.Any(x => x.Status == SafeNetLink.StatusValues.APPROVED.ToString() && x.UserIdFollowed.HasValue && x.UserIdFollowed.Value == Guid.Parse(Settings.UserLoggedIn.ID)) ?? false))
+            {
+                await DisplayAlert(Language.GetStringByKey("MONITORING_CONFIG_TITLE_MSG_DEFINELINKS"), Language.GetStringByKey("MONITORING_CONFIG_MSG_DEFINELINKS"), "OK");
+                App.DoSafeNetLinks();
+                return;
+            }
+            App.DoMonitoringConfigPage(monitoringConfig, ViewModel.TitleMonitoring);
+        }
+
+        private void Links_Tapped(object sender, EventArgs e)
+        {
+            App.DoSafeNetLinks();
         }
 
         private void TopBar_OnRightItemClicked(object sender, EventArgs e)
