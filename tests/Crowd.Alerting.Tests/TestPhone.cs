@@ -46,6 +46,7 @@ namespace Crowd.Alerting.Tests
         {
             if (dataDirectory == null) DeviceState.Reset(); // a new device: no SMS, location or opened URIs of an earlier test
             dataDirectory ??= Path.Combine(Path.GetTempPath(), "crowd-tests", Guid.NewGuid().ToString("N"));
+            Crowd.Alerting.App.CertifiedUser = null; // a new process has no certified user of an earlier test
             Session = PhoneSession.Boot(TestServer.Url, dataDirectory, launchIntent);
             Screen = Session.Output();
         }
