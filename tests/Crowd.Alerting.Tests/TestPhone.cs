@@ -46,7 +46,11 @@ namespace Crowd.Alerting.Tests
         {
             if (dataDirectory == null) DeviceState.Reset(); // a new device: no SMS, location or opened URIs of an earlier test
             dataDirectory ??= Path.Combine(Path.GetTempPath(), "crowd-tests", Guid.NewGuid().ToString("N"));
-            Crowd.Alerting.App.CertifiedUser = null; // a new process has no certified user of an earlier test
+            // a new process has no certified user, role or trip types of an earlier test
+            Crowd.Alerting.App.CertifiedUser = null;
+            Crowd.Alerting.App.CertifiedUserRole = null;
+            Crowd.Alerting.App.MonitoringConfigsCertUser = null;
+            Crowd.Alerting.App.ProfileCertifiedRoleImage = "";
             Session = PhoneSession.Boot(TestServer.Url, dataDirectory, launchIntent);
             Screen = Session.Output();
         }
