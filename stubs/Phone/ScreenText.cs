@@ -125,6 +125,8 @@ namespace Stubs.Phone
                         var badge = e.GetType().GetProperty("BadgeNumber")?.GetValue(e) as int? ?? 0;
                         Line(depth, "image" + (icon != null ? $" \"{icon}\"" : "") + (badge > 0 ? $" ({badge})" : ""), e);
                     }
+                    else if (((Image)e).Source is UriImageSource web)
+                        Line(depth, $"image \"{web.Uri}\""); // a picture from the server (a role badge, a photo)
                     return;
             }
             // A tappable layout holding only an icon (a delete bin, say) is tapped as that icon.

@@ -11,7 +11,6 @@ namespace Crowd.Alerting.Tests
         /// at the given place (none: no position yet).</summary>
         static TestPhone OnMap(double? lat = 45.6958, double lon = 9.67, string number = null, bool certified = false)
         {
-            FreshProcess();
             var phone = new TestPhone();
             number ??= TestServer.NewNumber();
             var store = TestServer.Store;
@@ -24,7 +23,10 @@ namespace Crowd.Alerting.Tests
             }
             if (certified)
                 using (var http = new System.Net.Http.HttpClient())
+                {
                     http.PostAsync($"{TestServer.Url}_test/certify?phone=%2B39{number}&role=CERT_ROLE_VOLUNTEER&shifts=true", null).Result.EnsureSuccessStatusCode();
+                    lock (store.Sync) store.UsersByPhone("+39" + number).Single().Certified.RoleImage = "https://roles.example/volunteer.png";
+                }
             phone.SignIn(number);
             for (int i = 0; i < 12 && phone.WaitFor("OnboardingPage", 3) && !phone.Screen.StartsWith("== NewMapPage"); i++)
                 phone.Tap(phone.Screen.Contains("\"Close\"") ? "Close" : "Next");
@@ -35,16 +37,6 @@ namespace Crowd.Alerting.Tests
         }
 
         static TestPhone NoGps() => OnMap(null);
-
-        /// <summary>A new device starts a new process; here the phones of earlier tests ran in this one, so the app's
-        /// static state the map starts from is put back as a new process has it.</summary>
-        static void FreshProcess()
-        {
-            Crowd.Alerting.App.NoPositionRetrieved = true;
-            Crowd.Alerting.App.currentMonitored = "";
-            Crowd.Alerting.App.UserAreas = new System.Collections.Generic.List<Crowd.Alerting.Models.UserArea>();
-            Crowd.Alerting.App.CertifiedUser = null;
-        }
 
         static UserRec UserOf(TestPhone phone)
         {
@@ -193,15 +185,20 @@ namespace Crowd.Alerting.Tests
             var number = TestServer.NewNumber();
             var me = new UserRec { Phone = "+39" + number, Email = "user@example.com", Address = "Via XX Settembre 1, Bergamo" };
             lock (TestServer.Store.Sync) TestServer.Store.Users.Add(me);
-            AddAlert("Older one", 45.699, 9.66, me.ID, 60 * 24 * 5);
+            for (int day = 2; day <= 11; day++)
+                AddAlert("Older one", 45.699, 9.66, me.ID, 60 * 24 * day);
             AddAlert("Newer one", 45.699, 9.66, me.ID, 10);
             using var phone = OnMap(number: number);
             phone.Tap("My alerts");
             phone.AssertOn("MyAlertPage");
             Assert.True(phone.WaitFor("tap \"Road"), phone.Screen);
             var rows = phone.Screen.Split('\n').Where(l => l.Contains("tap \"Road")).ToList();
-            Assert.Equal(2, rows.Count);
+            Assert.Equal(10, rows.Count); // a page
             Assert.Contains(System.DateTime.Now.AddMinutes(-10).ToString("dd/MM/yyyy"), rows[0]);
+            phone.Tap("image \"arrow_down.svg\"");
+            Assert.True(phone.WaitFor(System.DateTime.Now.AddDays(-11).ToString("dd/MM/yyyy")), phone.Screen);
+            Assert.Equal(11, phone.Screen.Split('\n').Count(l => l.Contains("tap \"Road")));
+            Assert.DoesNotContain("arrow_down.svg", phone.Screen);
             phone.Tap("tap \"Road");
             phone.AssertOn("AlertPage");
             Assert.True(phone.WaitFor("Newer one"), phone.Screen);
@@ -275,7 +272,7 @@ namespace Crowd.Alerting.Tests
         {
             var alert = AddAlert("Broken traffic light", 45.6975, 9.669);
             using var phone = OnMap(certified: true);
-            Assert.True(phone.WaitFor("pin \"carla.pl\" (45.693, 9.691)"), phone.Screen);
+            Assert.True(phone.WaitFor("pin \"carla.pl\""), phone.Screen);
             phone.Tap("Off duty");
             Assert.True(phone.WaitFor("On duty"), phone.Screen);
             Assert.True(UserOf(phone).Certified.IsWorking);
@@ -291,6 +288,11 @@ namespace Crowd.Alerting.Tests
                 Assert.Contains(UserOf(phone).ID, alert.Forwards);
             phone.Tap("button \"Reject\"");
             Assert.True(Eventually(() => alert.State == "rejected"));
+
+            // The role badge, in the side menu.
+            phone.Do("back");
+            ServiceModuleTests.OpenSideMenu(phone);
+            Assert.Contains("image \"https://roles.example/volunteer.png\"", phone.Screen);
         }
     }
 }

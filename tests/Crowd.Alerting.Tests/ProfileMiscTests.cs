@@ -306,6 +306,20 @@ namespace Crowd.Alerting.Tests
         }
 
         [Fact]
+        public void CommunicationsScreenOpensTheListAndGoesBackToTheMap()
+        {
+            using var phone = SignedIn();
+            OnUi(phone, App.DoInfo);
+            phone.AssertOn("CommunicationPage");
+            phone.Tap("\"Open\"");
+            phone.AssertOn("NotificationPage");
+            phone.Do("back");
+            phone.AssertOn("CommunicationPage");
+            phone.Tap("Back to the map");
+            phone.AssertOn("NewMapPage");
+        }
+
+        [Fact]
         public void FullScreenImageShowsTheSelectedPicture()
         {
             using var phone = SignedIn();

@@ -191,6 +191,27 @@ namespace Crowd.Alerting.Tests
         }
 
         [Fact]
+        public void VehicleAndTripErrorPushesOpenTheirScreensFromTheTray()
+        {
+            var user = NewUser(TestServer.NewNumber());
+            var anna = S.Users.First(u => u.UserName == "anna");
+            var trip = new TripRec { IDUser = anna.ID, Config = S.Seed["MonitoringConfigs"].AsArray()[0].DeepClone().AsObject() };
+            lock (S.Sync) { trip.ID = S.NextTripId++; trip.Followers[user.ID] = "WARNED"; S.Trips.Add(trip); }
+            using var phone = OnMap(user);
+            phone.Do("sleep");
+            phone.Do(Push("VEHICLE", "Vehicle", "Your car left the parking area"));
+            phone.Do("open");
+            Assert.True(phone.WaitFor("Your car left the parking area"), phone.Screen);
+            phone.Tap("button \"OK\"");
+
+            phone.Do("sleep");
+            phone.Do(Push("MONITORING_ERROR", "Trip", "anna did not answer", trip.ID.ToString()));
+            phone.Do("open");
+            Assert.True(phone.WaitFor("Follow a trip"), phone.Screen);
+            Assert.Contains("anna needs your help on a trip", phone.Screen);
+        }
+
+        [Fact]
         public void APushTappedAfterTheAppWasClosedOpensItsPageOnStart()
         {
             var user = NewUser(TestServer.NewNumber());

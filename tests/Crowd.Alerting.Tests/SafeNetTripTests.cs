@@ -182,6 +182,23 @@ namespace Crowd.Alerting.Tests
         }
 
         [Fact]
+        public void AnAlarmPushOpenedFromTheTrayPutsTheOwnTripInAlarm()
+        {
+            var me = NewUser("owner");
+            Link(me, NewUser("keeper"), "APPROVED");
+            using var phone = Open(me);
+            StartTrip(phone, "Follow me +", letter: "K");
+            var trip = TestServer.Store.Trips.Single(t => t.IDUser == me.ID);
+            Assert.DoesNotContain("Letter not confirmed", phone.Screen);
+            phone.Do("sleep");
+            phone.Do($"push alerttype=MONITORING_ALERT idobject={trip.ID} iduser={me.ID} title=Trip body=No answer");
+            phone.Do("open");
+            Assert.True(phone.WaitFor("Letter not confirmed"), phone.Screen);
+            phone.AssertOn("MonitoringFunctionPage");
+            Assert.Contains("tap \"K\"", phone.Screen); // the letters stay to answer with
+        }
+
+        [Fact]
         public void MissedCheckInIsShownAndTheServerMarksIt()
         {
             var me = NewUser("sleeper");

@@ -55,7 +55,7 @@ namespace Crowd.Alerting.Tests
         }
 
         /// <summary>Adds a zone and closes the zones panel: the app then opens its side menu (Events, Cyber emergency service).</summary>
-        static void OpenSideMenu(TestPhone phone)
+        internal static void OpenSideMenu(TestPhone phone)
         {
             phone.Tap("My zones");
             phone.Type("e.g. Home", "Home");

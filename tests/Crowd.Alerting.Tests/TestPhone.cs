@@ -46,7 +46,10 @@ namespace Crowd.Alerting.Tests
         {
             if (dataDirectory == null) DeviceState.Reset(); // a new device: no SMS, location or opened URIs of an earlier test
             dataDirectory ??= Path.Combine(Path.GetTempPath(), "crowd-tests", Guid.NewGuid().ToString("N"));
-            // a new process has no certified user, role or trip types of an earlier test
+            // a new process has no position, followed trip, zones, certified user, role or trip types of an earlier test
+            Crowd.Alerting.App.NoPositionRetrieved = true;
+            Crowd.Alerting.App.currentMonitored = "";
+            Crowd.Alerting.App.UserAreas = new System.Collections.Generic.List<Crowd.Alerting.Models.UserArea>();
             Crowd.Alerting.App.CertifiedUser = null;
             Crowd.Alerting.App.CertifiedUserRole = null;
             Crowd.Alerting.App.MonitoringConfigsCertUser = null;
