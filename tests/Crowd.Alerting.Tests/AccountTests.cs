@@ -46,11 +46,7 @@ namespace Crowd.Alerting.Tests
             phone.AssertOn("NewMapPage");
         }
 
-        static void Eventually(Func<bool> condition, string what)
-        {
-            for (int i = 0; i < 50 && !condition(); i++) System.Threading.Thread.Sleep(100);
-            Assert.True(condition(), what);
-        }
+        static void Eventually(Func<bool> condition, string what) => Assert.True(TestServer.Until(condition, 5), what);
 
         /// <summary>What a new process of the app starts with: the lists and the map page of an earlier boot are gone.</summary>
         static void NewProcess()

@@ -74,12 +74,7 @@ namespace Crowd.Alerting.Tests
             System.Text.RegularExpressions.Regex.Match(phone.Screen, @"\[(\d+)\] image\s*\n").Groups[1].Value;
 
         /// <summary>Waits (up to the seconds given) for a fire-and-forget call to reach the server.</summary>
-        static bool Eventually(System.Func<bool> done, double seconds = 5)
-        {
-            var until = System.DateTime.UtcNow.AddSeconds(seconds);
-            while (!done() && System.DateTime.UtcNow < until) System.Threading.Thread.Sleep(200);
-            return done();
-        }
+        static bool Eventually(System.Func<bool> done, double seconds = 5) => TestServer.Until(done, seconds);
 
         static string Lines(string screen, string from) => screen.Substring(screen.IndexOf(from));
 

@@ -236,11 +236,7 @@ namespace Crowd.Alerting.Tests
             Assert.True(RatedOnServer(number));
         }
 
-        static bool RatedOnServer(string number)
-        {
-            for (int i = 0; i < 20 && User(number).AlreadyRateApp != true; i++) System.Threading.Thread.Sleep(100);
-            return User(number).AlreadyRateApp == true;
-        }
+        static bool RatedOnServer(string number) => TestServer.Until(() => User(number).AlreadyRateApp == true, 2);
 
         [Fact]
         public void ARatingAnsweredNoIsNotAskedAgain()

@@ -1,10 +1,10 @@
 using System;
 using System.Linq;
-using System.Threading;
 using Android.App;
 using Crowd.Alerting.Server;
 using Stubs.Device;
 using Xunit;
+using static Crowd.Alerting.Tests.TestServer;
 
 namespace Crowd.Alerting.Tests
 {
@@ -43,13 +43,6 @@ namespace Crowd.Alerting.Tests
 
         static string Push(string type, string title, string body, string idObject = "") =>
             $"push alerttype={type} idobject={idObject} iduser= title={title} body={body}";
-
-        static bool Until(Func<bool> condition, double seconds = 10)
-        {
-            var until = DateTime.UtcNow.AddSeconds(seconds);
-            while (!condition() && DateTime.UtcNow < until) Thread.Sleep(200);
-            return condition();
-        }
 
         [Fact]
         public void NotificationsOpenTheirPagesAndMarkAllReadUpdatesTheBell()

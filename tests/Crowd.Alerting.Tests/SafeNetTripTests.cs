@@ -5,11 +5,11 @@ using System.Net.Http;
 using System.Text;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
-using System.Threading;
 using Android.App;
 using Crowd.Alerting.Server;
 using Stubs.Device;
 using Xunit;
+using static Crowd.Alerting.Tests.TestServer;
 
 namespace Crowd.Alerting.Tests
 {
@@ -412,17 +412,6 @@ namespace Crowd.Alerting.Tests
             var answer = JsonNode.Parse(http.Send(req).Content.ReadAsStringAsync().Result)!.AsObject();
             Assert.False((bool?)answer["Error"] ?? false, answer.ToJsonString());
             return answer["DataObject"]?.AsObject();
-        }
-
-        static bool Until(Func<bool> condition, double seconds = 10)
-        {
-            var until = DateTime.UtcNow.AddSeconds(seconds);
-            while (!condition())
-            {
-                if (DateTime.UtcNow > until) return false;
-                Thread.Sleep(200);
-            }
-            return true;
         }
     }
 }

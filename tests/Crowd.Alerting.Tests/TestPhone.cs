@@ -31,6 +31,14 @@ namespace Crowd.Alerting.Tests
         public static Store Store => ServerHost.StoreOf(server.Value.App);
         static int numbers;
 
+        /// <summary>Waits (up to the seconds given) for what the app does in the background, say a call reaching the server.</summary>
+        public static bool Until(Func<bool> condition, double seconds = 10)
+        {
+            var until = DateTime.UtcNow.AddSeconds(seconds);
+            while (!condition() && DateTime.UtcNow < until) Thread.Sleep(200);
+            return condition();
+        }
+
         /// <summary>A phone number nobody has used in this run.</summary>
         public static string NewNumber() => "3" + (400000000 + Environment.ProcessId % 1000 * 10000 + Interlocked.Increment(ref numbers)).ToString();
     }
