@@ -80,6 +80,21 @@ namespace Android.App
         public abstract IBinder OnBind(Intent intent);
         public virtual StartCommandResult OnStartCommand(Intent intent, StartCommandFlags flags, int startId) => StartCommandResult.Sticky;
         public virtual void OnDestroy() { }
+
+        int foregroundId;
+
+        /// <summary>Runs the service in the foreground: its notification stands in the tray until StopForeground.</summary>
+        public void StartForeground(int id, Notification notification)
+        {
+            foregroundId = id;
+            NotificationManager.Device.Notify(id, notification);
+        }
+
+        public void StopForeground(bool removeNotification)
+        {
+            if (removeNotification) NotificationManager.Device.Cancel(foregroundId);
+            foregroundId = 0;
+        }
     }
 
     public class Notification
@@ -92,6 +107,7 @@ namespace Android.App
         public bool AutoCancel { get; private set; }
         public bool ShowWhen { get; private set; } = true;
         public PendingIntent ContentIntent { get; private set; }
+        public bool Ongoing { get; private set; }
 
         public class Builder
         {
@@ -106,6 +122,7 @@ namespace Android.App
             public Builder SetShowWhen(bool showWhen) { n.ShowWhen = showWhen; return this; }
             public Builder SetContentIntent(PendingIntent intent) { n.ContentIntent = intent; return this; }
             public Builder SetChannelId(string channelId) { n.ChannelId = channelId; return this; }
+            public Builder SetOngoing(bool ongoing) { n.Ongoing = ongoing; return this; }
             public Notification Build() => (Notification)n.MemberwiseClone();
         }
 

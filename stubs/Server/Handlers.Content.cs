@@ -134,8 +134,9 @@ public static partial class Handlers
         };
 
         // Webinars and information pills: the module's content for users who may use the module.
-        d["GetWebinarByUid"] = c => SeedList(c.S, "Webinars").FirstOrDefault(w => (string)w["Uid"] == c.Str("uid")) is { } w
-            ? WebinarOf(c.User, w) : Fail("WEBINAR_NOT_FOUND");
+        // A webinar with no module (the free promo video) is open to everyone.
+        d["GetWebinarByUid"] = c => SeedList(c.S, "Webinars").FirstOrDefault(w => (string)w["Uid"] == c.Str("uid")) is not { } w ? Fail("WEBINAR_NOT_FOUND")
+            : (int?)w["IdModule"] is int id && !ModuleUsable(c, id) ? Fail("MODULE_NOT_ACTIVE") : WebinarOf(c.User, w);
         d["GetAllWebinarVideo"] = c =>
         {
             var id = c.Int("idModule");
@@ -288,7 +289,10 @@ public static partial class Handlers
                 if ((int?)a["MaxChar"] is int max && max > 0 && v != null && v.Length > max) return Fail("FIELD_TOO_LONG", false);
             }
             r.StatusKey = (string)action["NextStatus"];
-            var note = string.Join("\n", values.Where(x => !string.IsNullOrWhiteSpace(x.Value)).Select(x => $"{c.S.Label("RS_" + x.Key, c.Lang)}: {x.Value}"));
+            // A combo's value is the id of its choice: the comment gets the choice's name.
+            string text(string key, string v) => (action["Additional"] as JsonArray)?.FirstOrDefault(a => (string)a!["Key"] == key)?["KeyComboValues"] is JsonArray choices
+                && choices.FirstOrDefault(o => o!["ID"]?.ToString() == v) is { } choice ? c.S.Label((string)choice["Name"], c.Lang) : v;
+            var note = string.Join("\n", values.Where(x => !string.IsNullOrWhiteSpace(x.Value)).Select(x => $"{c.S.Label("RS_" + x.Key, c.Lang)}: {text(x.Key, x.Value)}"));
             r.Comments.Add((c.User.DisplayName, DateTime.Now, string.IsNullOrEmpty(note) ? c.S.Label(r.StatusKey, c.Lang) : note));
             if (c.S.UserById(r.IDUser) is { } req)
             {

@@ -122,7 +122,8 @@ public static partial class Handlers
             c.S.Links.Add(link);
             var text = c.S.Label("PUSH_SAFENETLINK_REQUEST", other.Lang).Replace("@@USER@@", u.DisplayName).Replace("@@PHONE@@", u.Phone);
             c.S.Notify(other, "GENERIC", c.S.Label("PUSH_SAFENETLINK_TITLE", other.Lang), text, link.ID);
-            c.S.Push(other, "SAFENETLINK", c.S.Label("PUSH_SAFENETLINK_TITLE", other.Lang), text, link.ID.ToString(), u.ID);
+            // The app's popup adds its own sentence after the push body: the body is the requester alone.
+            c.S.Push(other, "SAFENETLINK", c.S.Label("PUSH_SAFENETLINK_TITLE", other.Lang), $"{u.DisplayName} ({u.Phone})", link.ID.ToString(), u.ID);
             return "";
         };
         LinkRec link(Call c, string key = "idLink") => c.S.Links.FirstOrDefault(l => l.ID == (c.Guid(key) ?? c.Guid("ID")));

@@ -190,7 +190,7 @@ public static partial class Handlers
             u.Neighborhood = c.Str("Neighborhood") ?? u.Neighborhood;
             u.Country = c.Str("Country") ?? u.Country;
             u.Email = email ?? u.Email;
-            u.FlagNewsletter = c.Date("FlagNewsletter") ?? u.FlagNewsletter;
+            if (c.El("FlagNewsletter") != null) u.FlagNewsletter = c.Date("FlagNewsletter"); // a null that is sent clears it
             return AppUser(u);
         };
         d["SetAddressEmailUser"] = setInfo(false);

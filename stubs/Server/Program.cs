@@ -15,6 +15,7 @@ namespace Crowd.Alerting.Server;
 public static class ServerHost
 {
     public const string DefaultUrl = "http://127.0.0.1:5080";
+    const string RolePicture = "/images/role.png"; // the certified roles' badge, served here; the seed names it by this path
 
     public static async Task Main(string[] args)
     {
@@ -43,6 +44,8 @@ public static class ServerHost
         var urls = url ?? builder.Configuration["urls"] ?? Environment.GetEnvironmentVariable("ASPNETCORE_URLS");
         builder.WebHost.UseUrls(string.IsNullOrEmpty(urls) ? DefaultUrl : urls);
         var store = new Store();
+        var roleImage = (string.IsNullOrEmpty(urls) ? DefaultUrl : urls).Split(';')[0].TrimEnd('/') + RolePicture;
+        foreach (var k in store.Users.Select(u => u.Certified).Where(k => k?.RoleImage == RolePicture)) k.RoleImage = roleImage;
         builder.Services.AddSingleton(store);
         var app = builder.Build();
         var handlers = Handlers.All();
@@ -66,6 +69,9 @@ public static class ServerHost
                 return Results.Content(html, "text/html");
             }
         });
+
+        // A blank placeholder picture for the roles' badges.
+        app.MapGet(RolePicture, () => Results.File(Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAAC0lEQVR4nGNgAAIAAAUAAXpeqz8AAAAASUVORK5CYII="), "image/png"));
 
         // Device side channels (the phone host polls them).
         app.MapGet("/_device/sms", (string phone) =>
@@ -106,7 +112,7 @@ public static class ServerHost
             {
                 var u = store.UsersByPhone(phone).FirstOrDefault();
                 if (u == null) return Results.NotFound();
-                u.Certified ??= new CertifiedRec { Role = role ?? "CERT_ROLE_VOLUNTEER", IDGroup = store.Groups.First().ID, WithWorkShifts = shifts ?? true };
+                u.Certified ??= new CertifiedRec { Role = role ?? "CERT_ROLE_VOLUNTEER", RoleImage = roleImage, IDGroup = store.Groups.First().ID, WithWorkShifts = shifts ?? true };
                 u.CertificationFlag = 1;
                 return Results.Ok(u.ID);
             }

@@ -1,5 +1,6 @@
 // Stand-in for the app's backend server: the in-memory store, seeded from seed.json (embedded), and the
 // records it keeps (users, devices, alerts, zones, links, trips, notifications, pushes, SMS, logs).
+using System.Globalization;
 using System.Reflection;
 using System.Text.Json;
 using System.Text.Json.Nodes;
@@ -312,6 +313,10 @@ public sealed class Store
             e.DateFrom = DateTime.Today.AddDays(e.DateFrom.Year - 2000);
             e.DateTo = DateTime.Today.AddDays(e.DateTo.Year - 2000);
         }
+        // So are the bounds of the Safer Internet Day promotion ("dd/MM/yyyy-dd/MM/yyyy"), so the promotion is on now.
+        if ((Seed["Parameters"] as JsonArray)?.FirstOrDefault(p => (string)p!["ParameterKey"] == "SAFE_INTERNET_DAY__RANGE_DATE") is JsonObject range)
+            range["ParameterValue"] = string.Join("-", ((string)range["ParameterValue"])!.Split('-').Select(d => DateTime.Today
+                .AddDays(DateTime.ParseExact(d, "dd/MM/yyyy", CultureInfo.InvariantCulture).Year - 2000).ToString("dd/MM/yyyy", CultureInfo.InvariantCulture)));
         foreach (var u in (Seed["Users"] as JsonArray) ?? new JsonArray())
         {
             var o = u!.AsObject();

@@ -176,11 +176,13 @@ namespace Crowd.Alerting.Tests
             Eventually(() => user.InvitationUsed, "the invitation code is used");
         }
 
-        // Job 3: from the profile a taken user name is refused, a free one is saved.
+        // Job 3: from the profile a taken user name is refused, a free one is saved, the newsletter switched off.
         [Fact]
         public void ProfileEditRefusesATakenUserNameAndSavesAFreeOne()
         {
             using var phone = OnTheMap();
+            var user = User(phone.Number);
+            lock (Store.Sync) user.FlagNewsletter = DateTime.Now;
             phone.Tap("My profile");
             phone.Tap("Zone address");
             phone.AssertOn("UserAddressPage");
@@ -195,13 +197,14 @@ namespace Crowd.Alerting.Tests
             TypeInto(phone, 1, name);
             TypeInto(phone, 2, "Mario");
             TypeInto(phone, 3, "Rossi");
+            phone.Tap("switch on");
             phone.Tap("Save");
             Assert.Contains("Information saved", phone.Screen);
             phone.Tap("OK");
             phone.AssertOn("ProfilePage");
             Assert.Contains(name, phone.Screen);
-            var user = User(phone.Number);
             Assert.Equal((name, "Mario", "Rossi"), (user.UserName, user.Name, user.Surname));
+            Assert.Null(user.FlagNewsletter);
             Assert.Equal("Via XX Settembre 1, Bergamo", user.Address);
         }
 

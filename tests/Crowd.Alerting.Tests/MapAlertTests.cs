@@ -23,10 +23,7 @@ namespace Crowd.Alerting.Tests
             }
             if (certified)
                 using (var http = new System.Net.Http.HttpClient())
-                {
                     http.PostAsync($"{TestServer.Url}_test/certify?phone=%2B39{number}&role=CERT_ROLE_VOLUNTEER&shifts=true", null).Result.EnsureSuccessStatusCode();
-                    lock (store.Sync) store.UsersByPhone("+39" + number).Single().Certified.RoleImage = "https://roles.example/volunteer.png";
-                }
             phone.SignIn(number);
             for (int i = 0; i < 12 && phone.WaitFor("OnboardingPage", 3) && !phone.Screen.StartsWith("== NewMapPage"); i++)
                 phone.Tap(phone.Screen.Contains("\"Close\"") ? "Close" : "Next");
@@ -102,6 +99,14 @@ namespace Crowd.Alerting.Tests
             phone.Tap("pin \"Road - Accident\"");
             phone.AssertOn("AlertPage");
             Assert.True(phone.WaitFor("Two cars crashed at the roundabout"), phone.Screen);
+
+            // The monitored-area banner opens only the current area's link: Milan has none.
+            phone.Do("back");
+            phone.Tap("tap \"Monitored area  Comune di Bergamo");
+            Assert.Contains("opened: https://www.comune.bergamo.example/sicurezza", phone.Screen);
+            phone.Do("gps 45.4642 9.19");
+            Assert.True(phone.WaitFor("Monitored area  Comune di Milano"), phone.Screen);
+            Assert.DoesNotContain("tap \"Monitored area", phone.Screen);
         }
 
         [Fact]
@@ -119,7 +124,7 @@ namespace Crowd.Alerting.Tests
             phone.AssertOn("CreateAlertPage");
             phone.Tap("\"Road\"");
             phone.Tap("Send alert");
-            Assert.True(phone.WaitFor("ERROR"), phone.Screen);
+            Assert.True(phone.WaitFor("Choose a subcategory for this category."), phone.Screen);
             phone.Tap("button \"OK\"");
 
             phone.Tap("Accident");
@@ -287,7 +292,7 @@ namespace Crowd.Alerting.Tests
             // The role badge, in the side menu.
             phone.Do("back");
             ServiceModuleTests.OpenSideMenu(phone);
-            Assert.Contains("image \"https://roles.example/volunteer.png\"", phone.Screen);
+            Assert.Contains($"image \"{TestServer.Url}images/role.png\"", phone.Screen);
         }
     }
 }

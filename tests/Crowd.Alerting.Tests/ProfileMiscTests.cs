@@ -113,14 +113,19 @@ namespace Crowd.Alerting.Tests
         [Fact]
         public void PointsCatalogueInvitationAndAnAwardRedeemed()
         {
+            // The seed's catalogue unlocks no module: this test offers one, first in the list.
+            var catalog = TestServer.Store.Seed["Catalog"].AsArray();
+            var award = new System.Text.Json.Nodes.JsonObject { ["ID"] = 1, ["Title"] = "Cyberbullying module, 1 month", ["Points"] = 100, ["Typology"] = "Module", ["IdModule"] = 1, ["Days"] = 30 };
+            lock (TestServer.Store.Sync) catalog.Insert(0, award);
+            using var offer = new SafeNetTripTests.Restore(() => { lock (TestServer.Store.Sync) catalog.Remove(award); });
             using var phone = SignedIn();
             SetPoints(phone, 120);
             phone.Tap("My profile");
             phone.Tap("Points");
             Assert.Contains("120", phone.Screen);
-            Assert.Contains("SafeNet Premium, 1 month", phone.Screen);
+            Assert.Contains("Crowd Alerting sticker", phone.Screen);
 
-            phone.Tap("Invite a friend");
+            phone.Tap("button \"Proceed\"");
             var user = User(phone.Number);
             Assert.Contains($"opened: share:Join me on Crowd Alerting: https://www.safety-alerts.example/invite/{user.InvitationCode}", phone.Screen);
 
@@ -133,6 +138,8 @@ namespace Crowd.Alerting.Tests
             Assert.Equal(20, user.Points);
             Assert.Contains(1, user.AwardsCollected);
             Assert.Equal("GAMING", user.Subscriptions[1].How);
+            TapLast(phone, "tap \"Proceed\""); // to the module
+            phone.AssertOn("StartCyberbullyingPage");
         }
 
         [Fact]

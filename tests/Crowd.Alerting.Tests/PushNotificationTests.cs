@@ -14,7 +14,8 @@ namespace Crowd.Alerting.Tests
         static Store S => TestServer.Store;
         const string Crash = "f57b3c4c-7fca-5f2d-84c3-0631f46fd74a"; // seeded alert "Two cars crashed at the roundabout"
         const string Welcome = "379e5a11-88e8-5861-a688-ef99ac4ff9f8"; // seeded communication (CM_News)
-        const string Webinar = "eac95da9-039d-5f6a-972a-aa24b598a059"; // seeded webinar "What is cyberbullying"
+        const string Webinar = "eac95da9-039d-5f6a-972a-aa24b598a059"; // seeded webinar "What is cyberbullying" (the paid module's)
+        const string FreeWebinar = "10cfbe08-01d3-5ab3-957f-8cbddf389c0a"; // seeded promo video "Safer Internet Day" (no module)
 
         /// <summary>A user whose personal data and consents are already on the server (so login goes straight to the map).</summary>
         static UserRec NewUser(string number)
@@ -128,9 +129,12 @@ namespace Crowd.Alerting.Tests
             Assert.Contains("Welcome to Crowd Alerting", phone.Screen);
             phone.Do("back");
 
-            phone.Do(Push("WEBINAR", "Webinar", "Watch", Webinar));
+            phone.Do(Push("WEBINAR", "Webinar", "Watch", Webinar)); // a paid video this user can't use: the server refuses it
+            phone.Do("wait 2");
+            Assert.DoesNotContain("CyberVideoDetailPage", phone.Screen);
+            phone.Do(Push("WEBINAR", "Webinar", "Watch", FreeWebinar));
             phone.AssertOn("CyberVideoDetailPage");
-            Assert.Contains("What is cyberbullying", phone.Screen);
+            Assert.Contains("Free talk for the Safer Internet Day.", phone.Screen);
             phone.Do("back");
 
             phone.Do(Push("GENERIC", "Hello", "The fair opens at nine"));
@@ -138,7 +142,7 @@ namespace Crowd.Alerting.Tests
 
             phone.Do(Push("LOGOUT", "Bye", "Signed out"));
             phone.AssertOn("LoginPage");
-            Assert.Equal(5, AndroidDevice.Tray.Count);
+            Assert.Equal(6, AndroidDevice.Tray.Count);
         }
 
         [Fact]

@@ -48,6 +48,7 @@ namespace Crowd.Alerting.Tests
             {
                 Assert.True(phone.WaitFor("Trusted contact request", 15), phone.Screen);
                 Assert.Contains("me (" + me.Phone + ")", phone.Screen);
+                Assert.DoesNotContain("asks you to follow", phone.Screen); // the popup's own sentence follows the requester
                 phone.Tap("button \"Yes\"");
                 Assert.True(Until(() => LinkBetween(me, head)?.Status == "APPROVED"));
             }
@@ -57,9 +58,10 @@ namespace Crowd.Alerting.Tests
         public void TrustedContactIsPickedFromThePhoneContactsAndRemoved()
         {
             var head = NewUser("friend");
+            lock (TestServer.Store.Sync) head.Phone = "+44" + head.Phone.Substring(3);
             var me = NewUser("picker");
             using var phone = Open(me);
-            phone.Do($"contact Friend Rossi {head.Phone}");
+            phone.Do($"contact Friend Rossi {head.Phone.Substring(3)}"); // saved without prefix: the language's (en-GB) is added
             OpenLinksFromTheTripStart(phone, "Follow me");
             phone.Tap("Add a contact");
             TapLast(phone, "] image");
@@ -84,6 +86,7 @@ namespace Crowd.Alerting.Tests
             OpenLinksFromTheTripStart(phone, "Follow me");
             Assert.Contains(asker.UserName, phone.Screen);
             phone.Tap("Approve");
+            Assert.Contains(asker.UserName + "  wants you as a trusted contact", phone.Screen);
             phone.Tap("button \"Refuse\"");
             Assert.True(Until(() => link.Status == "NOT_APPROVED"), link.Status);
         }
@@ -126,6 +129,7 @@ namespace Crowd.Alerting.Tests
             var trip = TestServer.Store.Trips.Single(t => t.IDUser == me.ID);
             Assert.Equal("K", trip.Code);
             Assert.Contains(AndroidDevice.RunningServices, s => s.GetType().Name == "LocationService");
+            Assert.Contains(AndroidDevice.Tray, n => n.Ongoing && n.Title == "Trip in progress"); // a foreground service
 
             Assert.True(phone.WaitFor("tap \"K\"", 20), phone.Screen); // the check-in: the letter among others
             phone.Tap("tap \"K\"");
@@ -140,6 +144,7 @@ namespace Crowd.Alerting.Tests
             Assert.Contains(Pushes(token), p => p["alerttype"] == "MONITORING_ERROR");
             phone.AssertOn("NewMapPage");
             Assert.True(Until(() => !AndroidDevice.RunningServices.Any()));
+            Assert.DoesNotContain(AndroidDevice.Tray, n => n.Ongoing);
         }
 
         [Fact]
@@ -287,6 +292,10 @@ namespace Crowd.Alerting.Tests
             phone.Do("gps 45.4642 9.19");
             Assert.Contains(AndroidDevice.Logcat, l => l.Contains("IXRANO Received something")); // the location broadcast
             Assert.True(Until(() => me.Latitude == 45.4642 && me.Longitude == 9.19), $"{me.Latitude},{me.Longitude}");
+            phone.Do("gps 0 0"); // no fix: neither kept nor sent
+            phone.Do("wait 2");
+            Assert.Equal((45.4642, 9.19), (me.Latitude, me.Longitude));
+            Assert.Equal(45.4642, Crowd.Alerting.Helpers.Settings.LastValidLatitude);
         }
 
         // ---- helpers ----
@@ -395,7 +404,7 @@ namespace Crowd.Alerting.Tests
             return new Restore(() => { cfg["RequestTime"] = oldTime; par["ParameterValue"] = oldAnswer; });
         }
 
-        sealed class Restore : IDisposable
+        internal sealed class Restore : IDisposable
         {
             readonly Action undo;
             public Restore(Action undo) { this.undo = undo; }

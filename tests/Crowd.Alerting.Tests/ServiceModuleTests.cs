@@ -49,6 +49,16 @@ namespace Crowd.Alerting.Tests
             return u;
         }
 
+        /// <summary>The cyberbullying module offers its zone trial in Bergamo, for one test (the seed offers none).</summary>
+        static IDisposable TrialInBergamo()
+        {
+            var store = TestServer.Store;
+            var trialGroups = store.Modules.Single(m => m.ID == 1).IdsGroupEnableTrialForUserInZone;
+            var bergamo = store.Groups.Single(g => g.Name == "Comune di Bergamo").ID;
+            lock (store.Sync) trialGroups.Add(bergamo);
+            return new SafeNetTripTests.Restore(() => { lock (store.Sync) trialGroups.Remove(bergamo); });
+        }
+
         static UserRec UserOf(TestPhone phone)
         {
             lock (TestServer.Store.Sync) return TestServer.Store.UsersByPhone("+39" + phone.Number).Single();
@@ -112,7 +122,8 @@ namespace Crowd.Alerting.Tests
             phone.Tap("Confirm");
             Assert.True(phone.WaitFor("Refused"), phone.Screen);
             Assert.Equal("RS_STATUS_REFUSED", request.StatusKey);
-            Assert.Contains(request.Comments, c => c.Note.Contains("Call 112 please"));
+            Assert.Contains(request.Comments, c => c.Note.Contains("Reason: Out of our area") && c.Note.Contains("Call 112 please"));
+            Assert.DoesNotContain("\"Refuse\"", phone.Screen); // a refused request has no actions left
         }
 
         [Fact]
@@ -165,6 +176,7 @@ namespace Crowd.Alerting.Tests
         [Fact]
         public void InTheTrialZoneTheCyberbullyingPillsAndVideosOpenAndAWatchedVideoIsMarkedViewed()
         {
+            using var trial = TrialInBergamo();
             using var phone = SignedIn();
             phone.Tap("Cyberbullying");
             phone.AssertOn("StartCyberbullyingPage");
@@ -187,6 +199,12 @@ namespace Crowd.Alerting.Tests
         {
             using var phone = SignedIn(45.4642, 9.19); // Milan
             phone.Tap("Cyberbullying");
+            Assert.True(phone.WaitFor("Safer Internet Day"), phone.Screen); // the promotion, on these days
+            phone.Tap("Watch the video");
+            phone.AssertOn("CyberVideoDetailPage");
+            Assert.Contains("Free talk for the Safer Internet Day.", phone.Screen);
+            phone.Do("back");
+            phone.Tap("close_bluegreen.svg");
             phone.Tap("Information pills");
             Assert.True(phone.WaitFor("Start the free trial"), phone.Screen);
             phone.AssertOn("StartCyberbullyingPage");
@@ -213,6 +231,7 @@ namespace Crowd.Alerting.Tests
             var user = new UserRec { Phone = "+39" + number, Email = "user@example.com", Address = "Via XX Settembre 1, Bergamo" };
             user.TrialsUsed.Add(1);
             lock (TestServer.Store.Sync) TestServer.Store.Users.Add(user);
+            using var trial = TrialInBergamo();
             using var phone = SignedIn(number: number);
             phone.Tap("Cyberbullying");
             phone.Tap("Webinars");

@@ -71,7 +71,8 @@ namespace Crowd.Alerting.Controls
 
             ICollection value = (ICollection)newValue;
 
-            // A null or empty source leaves the previous Content in place.
+            // A null or empty source shows nothing.
+            self.Content = null;
             if (value == null)
             {
                 return;

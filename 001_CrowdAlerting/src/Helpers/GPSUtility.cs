@@ -25,8 +25,7 @@ namespace Crowd.Alerting.Helpers
 
             locationManager.LocationUpdated += (sender, e) =>
             {
-                // A latitude of exactly zero is no fix.
-                if (e != null && e.Latitude != 0)
+                if (e != null)
                     SetUpdatePositionLocatorUpdatater(e.Latitude, e.Longitude);
             };
             locationManager.StartStopTracking(true);
@@ -66,6 +65,9 @@ namespace Crowd.Alerting.Helpers
         /// </summary>
         public static async void SetUpdatePositionLocatorUpdatater(double lat, double lon)
         {
+            // A latitude of exactly zero is no fix, as on the foreground path.
+            if (lat == 0)
+                return;
             try
             {
                 Settings.LastValidLatitude = lat;

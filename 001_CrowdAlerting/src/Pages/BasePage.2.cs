@@ -303,10 +303,10 @@ namespace Crowd.Alerting.Pages
 					labelMonitoredArea.FormattedText.Spans.Add(new Span { Text = Language.GetStringByKey(additionalInfo) });
 				}
 
+				// The banner opens only the current area's link.
+				layoutMonitoredArea.GestureRecognizers.Clear();
 				if (!string.IsNullOrEmpty(linkToOpen))
 				{
-					// A new recognizer is added on every call with a link and none is removed, so
-					// repeated calls leave several handlers on the banner.
 					var tgr = new TapGestureRecognizer();
 					tgr.Tapped += (o,e) => Device.OpenUri(new Uri(linkToOpen));
 					layoutMonitoredArea.GestureRecognizers.Add(tgr);

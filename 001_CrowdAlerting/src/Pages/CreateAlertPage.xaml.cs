@@ -557,10 +557,17 @@ namespace Crowd.Alerting.Pages
             if (ViewModel.AlertCategorySelected == null)
                 return;
 
+            // a category that has sub categories needs one of them
+            var subCategory = ViewModel.AlertCategorySelected.SubCategories?.FirstOrDefault(x => x.IsSelected);
+            if (ViewModel.AlertCategorySelected.SubCategories?.Count > 0 && subCategory == null)
+            {
+                this.ShowMessageFail(Language.GetStringByKey("InvalidSubCategories"));
+                return;
+            }
+
             LoaderView.IsVisible = true;
             ViewModel.EnableInsert = false;
 
-            var subCategory = ViewModel.AlertCategorySelected.SubCategories?.FirstOrDefault(x => x.IsSelected);
             var vehicle = VehiclePicker.SelectedItem as UserVehicle;
 
             string idAlert = await ViewModel.InsertNewAlertItem(Guid.NewGuid().ToString(), Settings.UserLoggedIn.ID,

@@ -7,13 +7,15 @@ using Crowd.Alerting.Helpers;
 namespace Crowd.Alerting.Droid.Services
 {
     /// <summary>
-    /// Exported service; OnStartCommand sets up a repeating timer whose handler only writes a debug
-    /// log.
+    /// Exported service that keeps a trip alive: OnStartCommand puts it in the foreground with an
+    /// ongoing notification and sets up a repeating timer whose handler only writes a debug log.
     /// </summary>
     [Service(Exported = true, Name = "crowd.Alerting.Droid.Services.LocationService")]
     public class LocationService : Android.App.Service
     {
         static Timer _timer;
+
+        const int NotificationId = 1001;
 
         private IBinder binder = new LocalBinder();
 
@@ -37,6 +39,12 @@ namespace Crowd.Alerting.Droid.Services
         {
             base.OnStartCommand(intent, flags, startId);
 
+            StartForeground(NotificationId, new Notification.Builder(this, "IXRANO")
+                .SetContentTitle(Language.GetStringByKey("MONITORING_SERVICE_RUNNING"))
+                .SetSmallIcon(2131165405)
+                .SetOngoing(true)
+                .Build());
+
             var commandResult = StartCommandResult.StickyCompatibility;
 
             if (intent != null)
@@ -48,13 +56,22 @@ namespace Crowd.Alerting.Droid.Services
                 this.TimerTimeout = 30000;
             }
 
-
+            // a new start replaces the timer of the earlier one
+            _timer?.Dispose();
             _timer = new Timer(this.TimerTimeout);
             _timer.Elapsed += _timer_Elapsed; //Execute every n second
 
             _timer.Enabled = true;
 
             return commandResult;
+        }
+
+        public override void OnDestroy()
+        {
+            _timer?.Dispose();
+            _timer = null;
+            StopForeground(true);
+            base.OnDestroy();
         }
 
         private async void _timer_Elapsed(object sender, ElapsedEventArgs e)
