@@ -42,9 +42,10 @@ public static class ServerHost
         var builder = WebApplication.CreateSlimBuilder(new WebApplicationOptions { Args = args, ContentRootPath = AppContext.BaseDirectory });
         builder.Logging.ClearProviders();
         var urls = url ?? builder.Configuration["urls"] ?? Environment.GetEnvironmentVariable("ASPNETCORE_URLS");
-        builder.WebHost.UseUrls(string.IsNullOrEmpty(urls) ? DefaultUrl : urls);
+        if (string.IsNullOrEmpty(urls)) urls = DefaultUrl;
+        builder.WebHost.UseUrls(urls);
         var store = new Store();
-        var roleImage = (string.IsNullOrEmpty(urls) ? DefaultUrl : urls).Split(';')[0].TrimEnd('/') + RolePicture;
+        var roleImage = urls.Split(';')[0].TrimEnd('/') + RolePicture;
         foreach (var k in store.Users.Select(u => u.Certified).Where(k => k?.RoleImage == RolePicture)) k.RoleImage = roleImage;
         builder.Services.AddSingleton(store);
         var app = builder.Build();
