@@ -692,23 +692,24 @@ namespace Crowd.Alerting
             }
         }
 
-        public static void DoMonitoringPage(List<MonitoringAppView> monitoringFollowed, PushObject pushObject = null)
+        public static async void DoMonitoringPage(List<MonitoringAppView> monitoringFollowed, PushObject pushObject = null)
         {
             var followerPage = new MonitoringFollowerPage(monitoringFollowed, pushObject);
             NavigationPage.SetHasNavigationBar(followerPage, false);
             if (Shared.MainPage.Navigation.ModalStack.Any())
             {
-                // Each PopModalAsync is started without being awaited, and the loop walks
-                // ModalStack while those pops run. The follower page is pushed at once, without
-                // waiting for the pops to finish.
-                foreach (var stack in Shared.MainPage.Navigation.ModalStack)
+                // Each PopModalAsync is awaited in turn. The count is read once before the loop
+                // because each pop shrinks the ModalStack. The follower page is pushed after the
+                // pops finish.
+                int modalCount = Shared.MainPage.Navigation.ModalStack.Count;
+                for (int i = 0; i < modalCount; i++)
                 {
-                    Shared.MainPage.Navigation.PopModalAsync(false);
+                    await Shared.MainPage.Navigation.PopModalAsync(false);
 
                 }
             }
 
-            Shared.MainPage.Navigation.PushModalAsync(followerPage);
+            await Shared.MainPage.Navigation.PushModalAsync(followerPage);
         }
 
         #endregion
