@@ -163,11 +163,11 @@ namespace Crowd.Alerting.Controls
                 tmpOdb[1].HeigthFunctionImg = (App.ScreenHeight * 10) / 100;
                 tmpOdb[1].MarginFunctionImg = new Thickness(0);
             }
-            // The list is replaced only when the item count changes, so a reorder with the same
-            // count leaves the bound list as it was.
+            // The list is replaced when the item count, order, keys or titles change.
             if (ViewModel.FunctionList != null)
             {
-                if (tmpOdb.Count != ViewModel.FunctionList.Count)
+                if (tmpOdb.Count != ViewModel.FunctionList.Count
+                    || !tmpOdb.Select(x => new { x.KeyFunction, x.TitleFunction }).SequenceEqual(ViewModel.FunctionList.Select(x => new { x.KeyFunction, x.TitleFunction })))
                 {
                     ViewModel.FunctionList = new System.Collections.ObjectModel.ObservableCollection<FunctionItem>(tmpOdb);
                 }
