@@ -34,8 +34,8 @@ namespace Crowd.Alerting.Helpers
 					new Setter{Property = Button.FontSizeProperty, Value = Constants.Medium },
 					new Setter{Property = Button.FontFamilyProperty, Value =  Constants.FontFace},
 					new Setter{Property = Button.FontAttributesProperty, Value = FontAttributes.None},
-					new Setter{Property = Button.VerticalOptionsProperty, Value = TextAlignment.Center},
-					new Setter{Property = Button.HorizontalOptionsProperty, Value = TextAlignment.Center},
+					new Setter{Property = Button.VerticalOptionsProperty, Value = LayoutOptions.Center},
+					new Setter{Property = Button.HorizontalOptionsProperty, Value = LayoutOptions.Center},
 					new Setter{Property = Button.BackgroundColorProperty, Value = Constants.Blue},
 				}
                 };
@@ -61,8 +61,8 @@ namespace Crowd.Alerting.Helpers
 					new Setter{Property = Button.FontSizeProperty, Value = Constants.Medium },
 					new Setter{Property = Button.FontFamilyProperty, Value =  Constants.FontFace},
 					new Setter{Property = Button.FontAttributesProperty, Value = FontAttributes.None},
-					new Setter{Property = Button.VerticalOptionsProperty, Value = TextAlignment.Center},
-					new Setter{Property = Button.HorizontalOptionsProperty, Value = TextAlignment.Center},
+					new Setter{Property = Button.VerticalOptionsProperty, Value = LayoutOptions.Center},
+					new Setter{Property = Button.HorizontalOptionsProperty, Value = LayoutOptions.Center},
 					new Setter{Property = Button.BackgroundColorProperty, Value = Constants.White},
 				}
                 };
@@ -86,8 +86,8 @@ namespace Crowd.Alerting.Helpers
 					new Setter{Property = Button.FontSizeProperty, Value = Constants.Big },
 					new Setter{Property = Button.FontFamilyProperty, Value =  Constants.FontFace},
 					new Setter{Property = Button.FontAttributesProperty, Value = FontAttributes.None},
-					new Setter{Property = Button.VerticalOptionsProperty, Value = TextAlignment.Center},
-					new Setter{Property = Button.HorizontalOptionsProperty, Value = TextAlignment.Center},
+					new Setter{Property = Button.VerticalOptionsProperty, Value = LayoutOptions.Center},
+					new Setter{Property = Button.HorizontalOptionsProperty, Value = LayoutOptions.Center},
 					new Setter{Property = Button.BackgroundColorProperty, Value = Constants.Transparent},
 				}
                 };
@@ -110,8 +110,8 @@ namespace Crowd.Alerting.Helpers
 					new Setter{Property = Button.FontSizeProperty, Value = Constants.Big },
 					new Setter{Property = Button.FontFamilyProperty, Value =  Constants.FontFace},
 					new Setter{Property = Button.FontAttributesProperty, Value = FontAttributes.None},
-					new Setter{Property = Button.VerticalOptionsProperty, Value = TextAlignment.Center},
-					new Setter{Property = Button.HorizontalOptionsProperty, Value = TextAlignment.Center},
+					new Setter{Property = Button.VerticalOptionsProperty, Value = LayoutOptions.Center},
+					new Setter{Property = Button.HorizontalOptionsProperty, Value = LayoutOptions.Center},
 					new Setter{Property = Button.BackgroundColorProperty, Value = Constants.LightBlue},
 				}
                 };
@@ -136,8 +136,8 @@ namespace Crowd.Alerting.Helpers
 						new Setter{Property = Button.FontSizeProperty, Value = Constants.Medium },
 						new Setter{Property = Button.FontFamilyProperty, Value =  Constants.FontFace},
 						new Setter{Property = Button.FontAttributesProperty, Value = FontAttributes.None},
-						new Setter{Property = Button.VerticalOptionsProperty, Value = TextAlignment.Center},
-						new Setter{Property = Button.HorizontalOptionsProperty, Value = TextAlignment.Center},
+						new Setter{Property = Button.VerticalOptionsProperty, Value = LayoutOptions.Center},
+						new Setter{Property = Button.HorizontalOptionsProperty, Value = LayoutOptions.Center},
 						new Setter{Property = Button.BackgroundColorProperty, Value = Constants.LightRed},
 				}
 				};
@@ -162,8 +162,8 @@ namespace Crowd.Alerting.Helpers
 						new Setter{Property = Button.FontSizeProperty, Value = Constants.Medium },
 						new Setter{Property = Button.FontFamilyProperty, Value =  Constants.FontFace},
 						new Setter{Property = Button.FontAttributesProperty, Value = FontAttributes.None},
-						new Setter{Property = Button.VerticalOptionsProperty, Value = TextAlignment.Center},
-						new Setter{Property = Button.HorizontalOptionsProperty, Value = TextAlignment.Center},
+						new Setter{Property = Button.VerticalOptionsProperty, Value = LayoutOptions.Center},
+						new Setter{Property = Button.HorizontalOptionsProperty, Value = LayoutOptions.Center},
 						new Setter{Property = Button.BackgroundColorProperty, Value = Constants.LightGray2},
 				}
 				};
@@ -188,8 +188,8 @@ namespace Crowd.Alerting.Helpers
 						new Setter{Property = Button.FontSizeProperty, Value = Constants.Small },
 						new Setter{Property = Button.FontFamilyProperty, Value =  Constants.FontFace},
 						new Setter{Property = Button.FontAttributesProperty, Value = FontAttributes.None},
-						new Setter{Property = Button.VerticalOptionsProperty, Value = TextAlignment.Center},
-						new Setter{Property = Button.HorizontalOptionsProperty, Value = TextAlignment.Center},
+						new Setter{Property = Button.VerticalOptionsProperty, Value = LayoutOptions.Center},
+						new Setter{Property = Button.HorizontalOptionsProperty, Value = LayoutOptions.Center},
 						new Setter{Property = Button.BackgroundColorProperty, Value = Constants.LightGray2},
 				}
 				};
@@ -214,8 +214,8 @@ namespace Crowd.Alerting.Helpers
 						new Setter{Property = Button.FontSizeProperty, Value = Constants.Medium },
 						new Setter{Property = Button.FontFamilyProperty, Value =  Constants.FontFace},
 						new Setter{Property = Button.FontAttributesProperty, Value = FontAttributes.None},
-						new Setter{Property = Button.VerticalOptionsProperty, Value = TextAlignment.Center},
-						new Setter{Property = Button.HorizontalOptionsProperty, Value = TextAlignment.Center},
+						new Setter{Property = Button.VerticalOptionsProperty, Value = LayoutOptions.Center},
+						new Setter{Property = Button.HorizontalOptionsProperty, Value = LayoutOptions.Center},
 						new Setter{Property = Button.BackgroundColorProperty, Value = Constants.LightGreen},
 				}
 				};
@@ -240,8 +240,8 @@ namespace Crowd.Alerting.Helpers
 						new Setter{Property = Button.FontSizeProperty, Value = Constants.Small },
 						new Setter{Property = Button.FontFamilyProperty, Value =  Constants.FontFace},
 						new Setter{Property = Button.FontAttributesProperty, Value = FontAttributes.None},
-						new Setter{Property = Button.VerticalOptionsProperty, Value = TextAlignment.Center},
-						new Setter{Property = Button.HorizontalOptionsProperty, Value = TextAlignment.Center},
+						new Setter{Property = Button.VerticalOptionsProperty, Value = LayoutOptions.Center},
+						new Setter{Property = Button.HorizontalOptionsProperty, Value = LayoutOptions.Center},
 						new Setter{Property = Button.BackgroundColorProperty, Value = Constants.LightGreen},
 				}
 				};
@@ -264,8 +264,8 @@ namespace Crowd.Alerting.Helpers
 					new Setter{Property = Button.FontSizeProperty, Value = Constants.Big },
 					new Setter{Property = Button.FontFamilyProperty, Value =  Constants.FontFace},
 					new Setter{Property = Button.FontAttributesProperty, Value = FontAttributes.None},
-					new Setter{Property = Button.VerticalOptionsProperty, Value = TextAlignment.Center},
-					new Setter{Property = Button.HorizontalOptionsProperty, Value = TextAlignment.Center},
+					new Setter{Property = Button.VerticalOptionsProperty, Value = LayoutOptions.Center},
+					new Setter{Property = Button.HorizontalOptionsProperty, Value = LayoutOptions.Center},
 					new Setter{Property = Button.BackgroundColorProperty, Value = Constants.LightRed},
 				}
 				};
@@ -287,8 +287,8 @@ namespace Crowd.Alerting.Helpers
 					new Setter{Property = Button.FontSizeProperty, Value = Constants.Big },
 					new Setter{Property = Button.FontFamilyProperty, Value =  Constants.FontFace},
 					new Setter{Property = Button.FontAttributesProperty, Value = FontAttributes.Bold},
-					new Setter{Property = Button.VerticalOptionsProperty, Value = TextAlignment.Center},
-					new Setter{Property = Button.HorizontalOptionsProperty, Value = TextAlignment.Center},
+					new Setter{Property = Button.VerticalOptionsProperty, Value = LayoutOptions.Center},
+					new Setter{Property = Button.HorizontalOptionsProperty, Value = LayoutOptions.Center},
 					new Setter{Property = Button.BackgroundColorProperty, Value = Constants.Transparent},
 				}
                 };
@@ -311,8 +311,8 @@ namespace Crowd.Alerting.Helpers
 					new Setter{Property = Button.FontSizeProperty, Value = Constants.Big },
 					new Setter{Property = Button.FontFamilyProperty, Value =  Constants.FontFace},
 					new Setter{Property = Button.FontAttributesProperty, Value = FontAttributes.Bold},
-					new Setter{Property = Button.VerticalOptionsProperty, Value = TextAlignment.Center},
-					new Setter{Property = Button.HorizontalOptionsProperty, Value = TextAlignment.Center},
+					new Setter{Property = Button.VerticalOptionsProperty, Value = LayoutOptions.Center},
+					new Setter{Property = Button.HorizontalOptionsProperty, Value = LayoutOptions.Center},
 					new Setter{Property = Button.BackgroundColorProperty, Value = Constants.Transparent},
 				}
                 };
@@ -336,8 +336,8 @@ namespace Crowd.Alerting.Helpers
 					new Setter{Property = Button.FontSizeProperty, Value = Constants.Big },
 					new Setter{Property = Button.FontFamilyProperty, Value =  Constants.FontFace},
 					new Setter{Property = Button.FontAttributesProperty, Value = FontAttributes.Bold},
-					new Setter{Property = Button.VerticalOptionsProperty, Value = TextAlignment.Center},
-					new Setter{Property = Button.HorizontalOptionsProperty, Value = TextAlignment.Center},
+					new Setter{Property = Button.VerticalOptionsProperty, Value = LayoutOptions.Center},
+					new Setter{Property = Button.HorizontalOptionsProperty, Value = LayoutOptions.Center},
 					new Setter{Property = Button.BackgroundColorProperty, Value = Constants.Transparent},
 						new Setter{Property = Button.BorderColorProperty , Value  = Constants.LightSugarBlue},
                         new Setter{Property = Button.BorderWidthProperty , Value = 2 },
@@ -362,8 +362,8 @@ namespace Crowd.Alerting.Helpers
 						new Setter{Property = Button.FontSizeProperty, Value = Constants.Big },
 						new Setter{Property = Button.FontFamilyProperty, Value =  Constants.FontFace},
 						new Setter{Property = Button.FontAttributesProperty, Value = FontAttributes.Bold},
-						new Setter{Property = Button.VerticalOptionsProperty, Value = TextAlignment.Center},
-						new Setter{Property = Button.HorizontalOptionsProperty, Value = TextAlignment.Center},
+						new Setter{Property = Button.VerticalOptionsProperty, Value = LayoutOptions.Center},
+						new Setter{Property = Button.HorizontalOptionsProperty, Value = LayoutOptions.Center},
 						new Setter{Property = Button.BackgroundColorProperty, Value = Constants.Transparent},
 						new Setter{Property = Button.BorderColorProperty , Value  = Constants.LightGray2},
 						new Setter{Property = Button.BorderWidthProperty , Value = 2 },
@@ -389,8 +389,8 @@ namespace Crowd.Alerting.Helpers
 					new Setter{Property = Button.FontSizeProperty, Value = Constants.Big },
 					new Setter{Property = Button.FontFamilyProperty, Value =  Constants.FontFace},
 					new Setter{Property = Button.FontAttributesProperty, Value = FontAttributes.None},
-					new Setter{Property = Button.VerticalOptionsProperty, Value = TextAlignment.Center},
-					new Setter{Property = Button.HorizontalOptionsProperty, Value = TextAlignment.Center},
+					new Setter{Property = Button.VerticalOptionsProperty, Value = LayoutOptions.Center},
+					new Setter{Property = Button.HorizontalOptionsProperty, Value = LayoutOptions.Center},
 					new Setter{Property = Button.BackgroundColorProperty, Value = Constants.Transparent},
 				}
                 };
@@ -412,8 +412,8 @@ namespace Crowd.Alerting.Helpers
 						new Setter{Property = Button.FontSizeProperty, Value = Constants.Medium },
 						new Setter{Property = Button.FontFamilyProperty, Value =  Constants.FontFace},
 						new Setter{Property = Button.FontAttributesProperty, Value = FontAttributes.None},
-						new Setter{Property = Button.VerticalOptionsProperty, Value = TextAlignment.Center},
-						new Setter{Property = Button.HorizontalOptionsProperty, Value = TextAlignment.Center},
+						new Setter{Property = Button.VerticalOptionsProperty, Value = LayoutOptions.Center},
+						new Setter{Property = Button.HorizontalOptionsProperty, Value = LayoutOptions.Center},
 						new Setter{Property = Button.BackgroundColorProperty, Value = Constants.Transparent},
 				}
 				};
@@ -435,8 +435,8 @@ namespace Crowd.Alerting.Helpers
 						new Setter{Property = Button.FontSizeProperty, Value = Constants.Medium },
 						new Setter{Property = Button.FontFamilyProperty, Value =  Constants.FontFace},
 						new Setter{Property = Button.FontAttributesProperty, Value = FontAttributes.None},
-						new Setter{Property = Button.VerticalOptionsProperty, Value = TextAlignment.Center},
-						new Setter{Property = Button.HorizontalOptionsProperty, Value = TextAlignment.Center},
+						new Setter{Property = Button.VerticalOptionsProperty, Value = LayoutOptions.Center},
+						new Setter{Property = Button.HorizontalOptionsProperty, Value = LayoutOptions.Center},
 						new Setter{Property = Button.BackgroundColorProperty, Value = Constants.Transparent},
 				}
 				};
@@ -458,8 +458,8 @@ namespace Crowd.Alerting.Helpers
 						new Setter{Property = Button.BackgroundColorProperty, Value = Color.Transparent},
 						new Setter{Property = Button.FontFamilyProperty, Value =  Constants.FontFace},
 						new Setter{Property = Button.FontAttributesProperty, Value = FontAttributes.None},
-						new Setter{Property = Button.VerticalOptionsProperty, Value = TextAlignment.Center},
-						new Setter{Property = Button.HorizontalOptionsProperty, Value = TextAlignment.Center},
+						new Setter{Property = Button.VerticalOptionsProperty, Value = LayoutOptions.Center},
+						new Setter{Property = Button.HorizontalOptionsProperty, Value = LayoutOptions.Center},
 						new Setter{Property = Button.FontSizeProperty, Value = Constants.Medium},
 				}
                 };
@@ -485,8 +485,8 @@ namespace Crowd.Alerting.Helpers
 					new Setter{Property = Button.CornerRadiusProperty, Value = 2 },
 					new Setter{Property = Button.FontFamilyProperty, Value =  Constants.FontFace},
 					new Setter{Property = Button.FontAttributesProperty, Value = FontAttributes.None},
-					new Setter{Property = Button.VerticalOptionsProperty, Value = TextAlignment.Center},
-					new Setter{Property = Button.HorizontalOptionsProperty, Value = TextAlignment.Center},
+					new Setter{Property = Button.VerticalOptionsProperty, Value = LayoutOptions.Center},
+					new Setter{Property = Button.HorizontalOptionsProperty, Value = LayoutOptions.Center},
 					new Setter{Property = Button.FontSizeProperty, Value = Constants.Medium},
 				}
                 };
@@ -513,8 +513,8 @@ namespace Crowd.Alerting.Helpers
 					new Setter{Property = Button.BackgroundColorProperty, Value = Color.Transparent},
 					new Setter{Property = Button.FontFamilyProperty, Value =  Constants.FontFace},
 					new Setter{Property = Button.FontAttributesProperty, Value = FontAttributes.None},
-					new Setter{Property = Button.VerticalOptionsProperty, Value = TextAlignment.Center},
-					new Setter{Property = Button.HorizontalOptionsProperty, Value = TextAlignment.Center},
+					new Setter{Property = Button.VerticalOptionsProperty, Value = LayoutOptions.Center},
+					new Setter{Property = Button.HorizontalOptionsProperty, Value = LayoutOptions.Center},
 					new Setter{Property = Button.FontSizeProperty, Value = Constants.Big},
 				}
                 };
@@ -536,8 +536,8 @@ namespace Crowd.Alerting.Helpers
 					new Setter{Property = Button.BackgroundColorProperty, Value = Constants.White},
 					new Setter{Property = Button.FontFamilyProperty, Value =  Constants.FontFace},
 					new Setter{Property = Button.FontAttributesProperty, Value = FontAttributes.None},
-					new Setter{Property = Button.VerticalOptionsProperty, Value = TextAlignment.Center},
-					new Setter{Property = Button.HorizontalOptionsProperty, Value = TextAlignment.Center},
+					new Setter{Property = Button.VerticalOptionsProperty, Value = LayoutOptions.Center},
+					new Setter{Property = Button.HorizontalOptionsProperty, Value = LayoutOptions.Center},
 					new Setter{Property = Button.FontSizeProperty, Value = Constants.Big},
 				}
                 };
@@ -559,8 +559,8 @@ namespace Crowd.Alerting.Helpers
 					new Setter{Property = Button.BackgroundColorProperty, Value = Color.Transparent},
 					new Setter{Property = Button.FontFamilyProperty, Value =  Constants.FontFace},
 					new Setter{Property = Button.FontAttributesProperty, Value = FontAttributes.None},
-					new Setter{Property = Button.VerticalOptionsProperty, Value = TextAlignment.Center},
-					new Setter{Property = Button.HorizontalOptionsProperty, Value = TextAlignment.Center},
+					new Setter{Property = Button.VerticalOptionsProperty, Value = LayoutOptions.Center},
+					new Setter{Property = Button.HorizontalOptionsProperty, Value = LayoutOptions.Center},
 					new Setter{Property = Button.FontSizeProperty, Value = Constants.Big},
 				}
                 };
@@ -581,8 +581,8 @@ namespace Crowd.Alerting.Helpers
 					new Setter{Property = Button.BackgroundColorProperty, Value = Color.Transparent},
 					new Setter{Property = Button.FontFamilyProperty, Value =  Constants.FontFace},
 					new Setter{Property = Button.FontAttributesProperty, Value = FontAttributes.Bold},
-					new Setter{Property = Button.VerticalOptionsProperty, Value = TextAlignment.Center},
-					new Setter{Property = Button.HorizontalOptionsProperty, Value = TextAlignment.Center},
+					new Setter{Property = Button.VerticalOptionsProperty, Value = LayoutOptions.Center},
+					new Setter{Property = Button.HorizontalOptionsProperty, Value = LayoutOptions.Center},
 					new Setter{Property = Button.FontSizeProperty, Value = Constants.Small},
 				}
                 };
@@ -603,8 +603,8 @@ namespace Crowd.Alerting.Helpers
                     new Setter{Property = Button.TextColorProperty, Value = Constants.Blue},
 					new Setter{Property = Button.BackgroundColorProperty, Value = Color.White},
 					new Setter{Property = Button.FontFamilyProperty, Value =  Constants.FontFace},
-					new Setter{Property = Button.VerticalOptionsProperty, Value = TextAlignment.Center},
-					new Setter{Property = Button.HorizontalOptionsProperty, Value = TextAlignment.Center},
+					new Setter{Property = Button.VerticalOptionsProperty, Value = LayoutOptions.Center},
+					new Setter{Property = Button.HorizontalOptionsProperty, Value = LayoutOptions.Center},
 					new Setter{Property = Button.FontSizeProperty, Value = Constants.ExtraSmall},
 				}
                 };
@@ -624,8 +624,8 @@ namespace Crowd.Alerting.Helpers
 						new Setter{Property = Button.TextColorProperty, Value = Constants.LightRed},
 						new Setter{Property = Button.BackgroundColorProperty, Value = Color.White},
 						new Setter{Property = Button.FontFamilyProperty, Value =  Constants.FontFace},
-						new Setter{Property = Button.VerticalOptionsProperty, Value = TextAlignment.Center},
-						new Setter{Property = Button.HorizontalOptionsProperty, Value = TextAlignment.Center},
+						new Setter{Property = Button.VerticalOptionsProperty, Value = LayoutOptions.Center},
+						new Setter{Property = Button.HorizontalOptionsProperty, Value = LayoutOptions.Center},
 						new Setter{Property = Button.FontSizeProperty, Value = Constants.ExtraSmall},
 				}
 				};
@@ -647,8 +647,8 @@ namespace Crowd.Alerting.Helpers
 						new Setter{Property = Button.BackgroundColorProperty, Value = Color.Transparent},
 						new Setter{Property = Button.FontFamilyProperty, Value =  Constants.FontFace},
 						new Setter{Property = Button.FontAttributesProperty, Value = FontAttributes.Bold},
-						new Setter{Property = Button.VerticalOptionsProperty, Value = TextAlignment.Center},
-						new Setter{Property = Button.HorizontalOptionsProperty, Value = TextAlignment.Center},
+						new Setter{Property = Button.VerticalOptionsProperty, Value = LayoutOptions.Center},
+						new Setter{Property = Button.HorizontalOptionsProperty, Value = LayoutOptions.Center},
 						new Setter{Property = Button.FontSizeProperty, Value = Constants.ExtraSmall},
 				}
 				};
@@ -671,7 +671,7 @@ namespace Crowd.Alerting.Helpers
 					new Setter{Property = Label.FontSizeProperty, Value = Constants.Big},
 					new Setter{Property = Label.FontFamilyProperty, Value =  Constants.FontFace},
 					new Setter{Property = Label.FontAttributesProperty, Value = FontAttributes.None},
-					new Setter{Property = Label.VerticalOptionsProperty, Value = TextAlignment.Center},
+					new Setter{Property = Label.VerticalOptionsProperty, Value = LayoutOptions.Center},
 					new Setter{Property = Label.HorizontalTextAlignmentProperty, Value = TextAlignment.Center},
 				}
                 };
@@ -694,7 +694,7 @@ namespace Crowd.Alerting.Helpers
 					new Setter{Property = Label.FontSizeProperty, Value = Constants.Big},
 					new Setter{Property = Label.FontFamilyProperty, Value =  Constants.FontFace},
 					new Setter{Property = Label.FontAttributesProperty, Value = FontAttributes.None},
-					new Setter{Property = Label.VerticalOptionsProperty, Value = TextAlignment.Center},
+					new Setter{Property = Label.VerticalOptionsProperty, Value = LayoutOptions.Center},
 					new Setter{Property = Label.HorizontalTextAlignmentProperty, Value = TextAlignment.Center},
 				}
                 };
@@ -714,7 +714,7 @@ namespace Crowd.Alerting.Helpers
 					new Setter{Property = Label.FontSizeProperty, Value = Constants.Big},
 					new Setter{Property = Label.FontFamilyProperty, Value =  Constants.FontFace},
 					new Setter{Property = Label.FontAttributesProperty, Value = FontAttributes.None},
-					new Setter{Property = Label.VerticalOptionsProperty, Value = TextAlignment.Center},
+					new Setter{Property = Label.VerticalOptionsProperty, Value = LayoutOptions.Center},
 					new Setter{Property = Label.HorizontalTextAlignmentProperty, Value = TextAlignment.Center},
 				}
                 };
@@ -737,7 +737,7 @@ namespace Crowd.Alerting.Helpers
 					new Setter{Property = Label.FontSizeProperty, Value = Constants.ExtraBig},
 					new Setter{Property = Label.FontFamilyProperty, Value =  Constants.FontFace},
 					new Setter{Property = Label.FontAttributesProperty, Value = FontAttributes.None},
-					new Setter{Property = Label.VerticalOptionsProperty, Value = TextAlignment.Center},
+					new Setter{Property = Label.VerticalOptionsProperty, Value = LayoutOptions.Center},
 					new Setter{Property = Label.HorizontalTextAlignmentProperty, Value = TextAlignment.Start},
 				}
                 };
@@ -755,7 +755,7 @@ namespace Crowd.Alerting.Helpers
 					new Setter{Property = Label.FontSizeProperty, Value = Constants.ExtraBig},
 					new Setter{Property = Label.FontFamilyProperty, Value =  Constants.FontFace},
 					new Setter{Property = Label.FontAttributesProperty, Value = FontAttributes.None},
-					new Setter{Property = Label.VerticalOptionsProperty, Value = TextAlignment.Center},
+					new Setter{Property = Label.VerticalOptionsProperty, Value = LayoutOptions.Center},
 					new Setter{Property = Label.HorizontalTextAlignmentProperty, Value = TextAlignment.Center},
 				}
                 };
@@ -774,7 +774,7 @@ namespace Crowd.Alerting.Helpers
 					new Setter{Property = Label.FontSizeProperty, Value = Constants.Medium},
 					new Setter{Property = Label.FontFamilyProperty, Value =  Constants.FontFace},
 					new Setter{Property = Label.FontAttributesProperty, Value = FontAttributes.None},
-					new Setter{Property = Label.VerticalOptionsProperty, Value = TextAlignment.Center},
+					new Setter{Property = Label.VerticalOptionsProperty, Value = LayoutOptions.Center},
 					new Setter{Property = Label.HorizontalTextAlignmentProperty, Value = TextAlignment.Center},
 				}
                 };
@@ -792,7 +792,7 @@ namespace Crowd.Alerting.Helpers
 					new Setter{Property = Label.FontSizeProperty, Value = Constants.Small},
 					new Setter{Property = Label.FontFamilyProperty, Value =  Constants.FontFace},
 					new Setter{Property = Label.FontAttributesProperty, Value = FontAttributes.None},
-					new Setter{Property = Label.VerticalOptionsProperty, Value = TextAlignment.Center},
+					new Setter{Property = Label.VerticalOptionsProperty, Value = LayoutOptions.Center},
 					new Setter{Property = Label.HorizontalTextAlignmentProperty, Value = TextAlignment.Center},
 				}
                 };
@@ -811,7 +811,7 @@ namespace Crowd.Alerting.Helpers
 						new Setter{Property = Label.FontSizeProperty, Value = Constants.ExtraSmall},
 						new Setter{Property = Label.FontFamilyProperty, Value =  Constants.FontFace},
 						new Setter{Property = Label.FontAttributesProperty, Value = FontAttributes.None},
-						new Setter{Property = Label.VerticalOptionsProperty, Value = TextAlignment.Center},
+						new Setter{Property = Label.VerticalOptionsProperty, Value = LayoutOptions.Center},
 						new Setter{Property = Label.HorizontalTextAlignmentProperty, Value = TextAlignment.Center},
 				}
 				};
@@ -829,7 +829,7 @@ namespace Crowd.Alerting.Helpers
 						new Setter{Property = Label.FontSizeProperty, Value = Constants.ExtraSmall},
 						new Setter{Property = Label.FontFamilyProperty, Value =  Constants.FontFace},
 						new Setter{Property = Label.FontAttributesProperty, Value = FontAttributes.None},
-						new Setter{Property = Label.VerticalOptionsProperty, Value = TextAlignment.Center},
+						new Setter{Property = Label.VerticalOptionsProperty, Value = LayoutOptions.Center},
 						new Setter{Property = Label.HorizontalTextAlignmentProperty, Value = TextAlignment.Start},
 				}
 				};
@@ -847,7 +847,7 @@ namespace Crowd.Alerting.Helpers
 						new Setter{Property = Label.FontSizeProperty, Value = Constants.Small},
 						new Setter{Property = Label.FontFamilyProperty, Value =  Constants.FontFace},
 						new Setter{Property = Label.FontAttributesProperty, Value = FontAttributes.None},
-						new Setter{Property = Label.VerticalOptionsProperty, Value = TextAlignment.Center},
+						new Setter{Property = Label.VerticalOptionsProperty, Value = LayoutOptions.Center},
 						new Setter{Property = Label.HorizontalTextAlignmentProperty, Value = TextAlignment.Start},
 				    }
                 };
@@ -866,7 +866,7 @@ namespace Crowd.Alerting.Helpers
 						new Setter{Property = Label.FontSizeProperty, Value = Constants.Medium},
 						new Setter{Property = Label.FontFamilyProperty, Value =  Constants.FontFace},
 						new Setter{Property = Label.FontAttributesProperty, Value = FontAttributes.None},
-						new Setter{Property = Label.VerticalOptionsProperty, Value = TextAlignment.Center},
+						new Setter{Property = Label.VerticalOptionsProperty, Value = LayoutOptions.Center},
 						new Setter{Property = Label.HorizontalTextAlignmentProperty, Value = TextAlignment.Start},
 					}
                 };
@@ -889,7 +889,7 @@ namespace Crowd.Alerting.Helpers
                         new Setter{Property = Label.BackgroundColorProperty, Value = Constants.LightRed},
                         new Setter{Property = Label.FontFamilyProperty, Value =  Constants.FontFace},
                         new Setter{Property = Label.FontAttributesProperty, Value = FontAttributes.None},
-                        new Setter{Property = Label.VerticalOptionsProperty, Value = TextAlignment.Start},
+                        new Setter{Property = Label.VerticalOptionsProperty, Value = LayoutOptions.Start},
                         new Setter{Property = Label.HorizontalTextAlignmentProperty, Value = TextAlignment.Center},
                     }
                 };
@@ -913,7 +913,7 @@ namespace Crowd.Alerting.Helpers
                         new Setter{Property = Label.BackgroundColorProperty, Value = Constants.LightRed},
                         new Setter{Property = Label.FontFamilyProperty, Value =  Constants.FontFace},
                         new Setter{Property = Label.FontAttributesProperty, Value = FontAttributes.None},
-                        new Setter{Property = Label.VerticalOptionsProperty, Value = TextAlignment.Start},
+                        new Setter{Property = Label.VerticalOptionsProperty, Value = LayoutOptions.Start},
                         new Setter{Property = Label.HorizontalTextAlignmentProperty, Value = TextAlignment.Center},
                     }
                 };
@@ -931,7 +931,7 @@ namespace Crowd.Alerting.Helpers
 						new Setter{Property = Label.FontSizeProperty, Value = Constants.Big},
 						new Setter{Property = Label.FontFamilyProperty, Value =  Constants.FontFace},
 						new Setter{Property = Label.FontAttributesProperty, Value = FontAttributes.None},
-						new Setter{Property = Label.VerticalOptionsProperty, Value = TextAlignment.Center},
+						new Setter{Property = Label.VerticalOptionsProperty, Value = LayoutOptions.Center},
 						new Setter{Property = Label.HorizontalTextAlignmentProperty, Value = TextAlignment.Center},
 					}
                 };
@@ -949,7 +949,7 @@ namespace Crowd.Alerting.Helpers
 						new Setter{Property = Label.FontSizeProperty, Value = Constants.Small},
 						new Setter{Property = Label.FontFamilyProperty, Value =  Constants.FontFace},
 						new Setter{Property = Label.FontAttributesProperty, Value = FontAttributes.None},
-						new Setter{Property = Label.VerticalOptionsProperty, Value = TextAlignment.Center},
+						new Setter{Property = Label.VerticalOptionsProperty, Value = LayoutOptions.Center},
 						new Setter{Property = Label.HorizontalTextAlignmentProperty, Value = TextAlignment.Center},
 					}
                 };
@@ -967,7 +967,7 @@ namespace Crowd.Alerting.Helpers
 						new Setter{Property = Label.FontSizeProperty, Value = Constants.Small},
 						new Setter{Property = Label.FontFamilyProperty, Value =  Constants.FontFace},
 						new Setter{Property = Label.FontAttributesProperty, Value = FontAttributes.None},
-						new Setter{Property = Label.VerticalOptionsProperty, Value = TextAlignment.Center},
+						new Setter{Property = Label.VerticalOptionsProperty, Value = LayoutOptions.Center},
 						new Setter{Property = Label.HorizontalTextAlignmentProperty, Value = TextAlignment.Start},
 					}
                 };
@@ -985,7 +985,7 @@ namespace Crowd.Alerting.Helpers
 						new Setter{Property = Label.FontSizeProperty, Value = Constants.Medium},
 						new Setter{Property = Label.FontFamilyProperty, Value =  Constants.FontFace},
 						new Setter{Property = Label.FontAttributesProperty, Value = FontAttributes.None},
-						new Setter{Property = Label.VerticalOptionsProperty, Value = TextAlignment.Center},
+						new Setter{Property = Label.VerticalOptionsProperty, Value = LayoutOptions.Center},
                         new Setter{Property = Label.HorizontalTextAlignmentProperty, Value = TextAlignment.Start},
 					}
                 };
@@ -1004,7 +1004,7 @@ namespace Crowd.Alerting.Helpers
 						new Setter{Property = Label.FontSizeProperty, Value = Constants.Big},
 						new Setter{Property = Label.FontFamilyProperty, Value =  Constants.FontFace},
 						new Setter{Property = Label.FontAttributesProperty, Value = FontAttributes.None},
-						new Setter{Property = Label.VerticalOptionsProperty, Value = TextAlignment.Center},
+						new Setter{Property = Label.VerticalOptionsProperty, Value = LayoutOptions.Center},
                         new Setter{Property = Label.HorizontalTextAlignmentProperty, Value = TextAlignment.Start},
                     }
                 };
@@ -1023,7 +1023,7 @@ namespace Crowd.Alerting.Helpers
 						new Setter{Property = Label.FontSizeProperty, Value = Constants.ExtraSmall},
 						new Setter{Property = Label.FontFamilyProperty, Value =  Constants.FontFace},
 						new Setter{Property = Label.FontAttributesProperty, Value = FontAttributes.None},
-						new Setter{Property = Label.VerticalOptionsProperty, Value = TextAlignment.Center},
+						new Setter{Property = Label.VerticalOptionsProperty, Value = LayoutOptions.Center},
                         new Setter{Property = Label.HorizontalTextAlignmentProperty, Value = TextAlignment.Start},
                     }
                 };
@@ -1045,7 +1045,7 @@ namespace Crowd.Alerting.Helpers
 						new Setter{Property = Label.FontSizeProperty, Value = Constants.ExtraSmall},
 						new Setter{Property = Label.FontFamilyProperty, Value =  Constants.FontFace},
 						new Setter{Property = Label.FontAttributesProperty, Value = FontAttributes.None},
-						new Setter{Property = Label.VerticalOptionsProperty, Value = TextAlignment.Center},
+						new Setter{Property = Label.VerticalOptionsProperty, Value = LayoutOptions.Center},
                         new Setter{Property = Label.HorizontalTextAlignmentProperty, Value = TextAlignment.Start},
 					}
                 };
@@ -1063,7 +1063,7 @@ namespace Crowd.Alerting.Helpers
 							new Setter{Property = Label.FontSizeProperty, Value = Constants.Medium},
 							new Setter{Property = Label.FontFamilyProperty, Value =  Constants.FontFace},
 							new Setter{Property = Label.FontAttributesProperty, Value = FontAttributes.None},
-							new Setter{Property = Label.VerticalOptionsProperty, Value = TextAlignment.Center},
+							new Setter{Property = Label.VerticalOptionsProperty, Value = LayoutOptions.Center},
 							new Setter{Property = Label.HorizontalTextAlignmentProperty, Value = TextAlignment.Center},
 						}
                 };
@@ -1082,7 +1082,7 @@ namespace Crowd.Alerting.Helpers
 						new Setter{Property = Label.FontSizeProperty, Value = Constants.Big},
 						new Setter{Property = Label.FontFamilyProperty, Value =  Constants.FontFace},
 						new Setter{Property = Label.FontAttributesProperty, Value = FontAttributes.None},
-						new Setter{Property = Label.VerticalOptionsProperty, Value = TextAlignment.Center},
+						new Setter{Property = Label.VerticalOptionsProperty, Value = LayoutOptions.Center},
 						new Setter{Property = Label.HorizontalTextAlignmentProperty, Value = TextAlignment.Start},
 					}
                 };
@@ -1100,7 +1100,7 @@ namespace Crowd.Alerting.Helpers
 						new Setter{Property = Label.FontSizeProperty, Value = Constants.MediumBig},
 						new Setter{Property = Label.FontFamilyProperty, Value =  Constants.FontFace},
 						new Setter{Property = Label.FontAttributesProperty, Value = FontAttributes.None},
-						new Setter{Property = Label.VerticalOptionsProperty, Value = TextAlignment.Center},
+						new Setter{Property = Label.VerticalOptionsProperty, Value = LayoutOptions.Center},
 						new Setter{Property = Label.HorizontalTextAlignmentProperty, Value = TextAlignment.Start},
 					}
                 };
@@ -1118,7 +1118,7 @@ namespace Crowd.Alerting.Helpers
 						new Setter{Property = Label.FontSizeProperty, Value = Constants.Medium},
 						new Setter{Property = Label.FontFamilyProperty, Value =  Constants.FontFace},
 						new Setter{Property = Label.FontAttributesProperty, Value = FontAttributes.None},
-						new Setter{Property = Label.VerticalOptionsProperty, Value = TextAlignment.Center},
+						new Setter{Property = Label.VerticalOptionsProperty, Value = LayoutOptions.Center},
 						new Setter{Property = Label.HorizontalTextAlignmentProperty, Value = TextAlignment.Start},
 					}
                 };
@@ -1136,7 +1136,7 @@ namespace Crowd.Alerting.Helpers
 						new Setter{Property = Label.FontSizeProperty, Value = Constants.Medium},
 						new Setter{Property = Label.FontFamilyProperty, Value =  Constants.FontFace},
 						new Setter{Property = Label.FontAttributesProperty, Value = FontAttributes.None},
-						new Setter{Property = Label.VerticalOptionsProperty, Value = TextAlignment.Center},
+						new Setter{Property = Label.VerticalOptionsProperty, Value = LayoutOptions.Center},
 						new Setter{Property = Label.HorizontalTextAlignmentProperty, Value = TextAlignment.Center},
 					}
                 };
@@ -1158,7 +1158,7 @@ namespace Crowd.Alerting.Helpers
 						new Setter{Property = Label.FontSizeProperty, Value = Constants.Medium},
 						new Setter{Property = Label.FontFamilyProperty, Value =  Constants.FontFace},
 						new Setter{Property = Label.FontAttributesProperty, Value = FontAttributes.None},
-						new Setter{Property = Label.VerticalOptionsProperty, Value = TextAlignment.Center},
+						new Setter{Property = Label.VerticalOptionsProperty, Value = LayoutOptions.Center},
 						new Setter{Property = Label.HorizontalTextAlignmentProperty, Value = TextAlignment.Center},
 				    }
                 };
@@ -1176,7 +1176,7 @@ namespace Crowd.Alerting.Helpers
 						new Setter{Property = Label.FontSizeProperty, Value = Constants.Small},
 						new Setter{Property = Label.FontFamilyProperty, Value =  Constants.FontFace},
 						new Setter{Property = Label.FontAttributesProperty, Value = FontAttributes.None},
-						new Setter{Property = Label.VerticalOptionsProperty, Value = TextAlignment.Center},
+						new Setter{Property = Label.VerticalOptionsProperty, Value = LayoutOptions.Center},
 						new Setter{Property = Label.HorizontalTextAlignmentProperty, Value = TextAlignment.Start},
 				    }
                 };
@@ -1195,7 +1195,7 @@ namespace Crowd.Alerting.Helpers
 						new Setter{Property = Label.FontSizeProperty, Value = Constants.Small},
 						new Setter{Property = Label.FontFamilyProperty, Value =  Constants.FontFace},
 						new Setter{Property = Label.FontAttributesProperty, Value = FontAttributes.Bold},
-						new Setter{Property = Label.VerticalOptionsProperty, Value = TextAlignment.Center},
+						new Setter{Property = Label.VerticalOptionsProperty, Value = LayoutOptions.Center},
 						new Setter{Property = Label.HorizontalTextAlignmentProperty, Value = TextAlignment.Start},
 					}
                 };
@@ -1213,7 +1213,7 @@ namespace Crowd.Alerting.Helpers
 						new Setter{Property = Label.FontSizeProperty, Value = Constants.Small},
 						new Setter{Property = Label.FontFamilyProperty, Value =  Constants.FontFace},
 						new Setter{Property = Label.FontAttributesProperty, Value = FontAttributes.None},
-						new Setter{Property = Label.VerticalOptionsProperty, Value = TextAlignment.Center},
+						new Setter{Property = Label.VerticalOptionsProperty, Value = LayoutOptions.Center},
 						new Setter{Property = Label.HorizontalTextAlignmentProperty, Value = TextAlignment.Center},
 					}
                 };
@@ -1232,7 +1232,7 @@ namespace Crowd.Alerting.Helpers
 						new Setter{Property = Label.FontSizeProperty, Value = Constants.MediumBig},
 						new Setter{Property = Label.FontFamilyProperty, Value =  Constants.FontFace},
 						new Setter{Property = Label.FontAttributesProperty, Value = FontAttributes.None},
-						new Setter{Property = Label.VerticalOptionsProperty, Value = TextAlignment.Center},
+						new Setter{Property = Label.VerticalOptionsProperty, Value = LayoutOptions.Center},
 						new Setter{Property = Label.HorizontalTextAlignmentProperty, Value = TextAlignment.Center},
 					}
                 };
@@ -1250,7 +1250,7 @@ namespace Crowd.Alerting.Helpers
 						new Setter{Property = Label.FontSizeProperty, Value = Constants.Medium},
 						new Setter{Property = Label.FontFamilyProperty, Value =  Constants.FontFace},
 						new Setter{Property = Label.FontAttributesProperty, Value = FontAttributes.None},
-						new Setter{Property = Label.VerticalOptionsProperty, Value = TextAlignment.Center},
+						new Setter{Property = Label.VerticalOptionsProperty, Value = LayoutOptions.Center},
 						new Setter{Property = Label.HorizontalTextAlignmentProperty, Value = TextAlignment.Start},
 					}
                 };
@@ -1269,7 +1269,7 @@ namespace Crowd.Alerting.Helpers
 						new Setter{Property = Label.FontSizeProperty, Value = Constants.Small},
 						new Setter{Property = Label.FontFamilyProperty, Value =  Constants.FontFace},
 						new Setter{Property = Label.FontAttributesProperty, Value = FontAttributes.None},
-						new Setter{Property = Label.VerticalOptionsProperty, Value = TextAlignment.Center},
+						new Setter{Property = Label.VerticalOptionsProperty, Value = LayoutOptions.Center},
 						new Setter{Property = Label.HorizontalTextAlignmentProperty, Value = TextAlignment.Center},
 					}
                 };
@@ -1287,7 +1287,7 @@ namespace Crowd.Alerting.Helpers
 						new Setter{Property = Label.FontSizeProperty, Value = Constants.Medium},
 						new Setter{Property = Label.FontFamilyProperty, Value =  Constants.FontFace},
 						new Setter{Property = Label.FontAttributesProperty, Value = FontAttributes.None},
-						new Setter{Property = Label.VerticalOptionsProperty, Value = TextAlignment.Center},
+						new Setter{Property = Label.VerticalOptionsProperty, Value = LayoutOptions.Center},
 						new Setter{Property = Label.HorizontalTextAlignmentProperty, Value = TextAlignment.Start},
 					}
                 };
@@ -1305,7 +1305,7 @@ namespace Crowd.Alerting.Helpers
 						new Setter{Property = Label.FontSizeProperty, Value = Constants.Medium},
 						new Setter{Property = Label.FontFamilyProperty, Value =  Constants.FontFace},
 						new Setter{Property = Label.FontAttributesProperty, Value = FontAttributes.None},
-						new Setter{Property = Label.VerticalOptionsProperty, Value = TextAlignment.Center},
+						new Setter{Property = Label.VerticalOptionsProperty, Value = LayoutOptions.Center},
 						new Setter{Property = Label.HorizontalTextAlignmentProperty, Value = TextAlignment.Start},
 					}
                 };
@@ -1323,7 +1323,7 @@ namespace Crowd.Alerting.Helpers
 						new Setter{Property = Label.FontSizeProperty, Value = Constants.Medium},
 						new Setter{Property = Label.FontFamilyProperty, Value =  Constants.FontFace},
 						new Setter{Property = Label.FontAttributesProperty, Value = FontAttributes.Bold},
-						new Setter{Property = Label.VerticalOptionsProperty, Value = TextAlignment.Center},
+						new Setter{Property = Label.VerticalOptionsProperty, Value = LayoutOptions.Center},
 						new Setter{Property = Label.HorizontalTextAlignmentProperty, Value = TextAlignment.Center},
 					}
                 };
@@ -1341,7 +1341,7 @@ namespace Crowd.Alerting.Helpers
 						new Setter{Property = Label.FontSizeProperty, Value = Constants.Big},
 						new Setter{Property = Label.FontFamilyProperty, Value =  Constants.FontFace},
 						new Setter{Property = Label.FontAttributesProperty, Value = FontAttributes.Bold},
-						new Setter{Property = Label.VerticalOptionsProperty, Value = TextAlignment.Center},
+						new Setter{Property = Label.VerticalOptionsProperty, Value = LayoutOptions.Center},
 						new Setter{Property = Label.HorizontalTextAlignmentProperty, Value = TextAlignment.Center},
 					}
                 };
@@ -1359,7 +1359,7 @@ namespace Crowd.Alerting.Helpers
 						new Setter{Property = Label.FontSizeProperty, Value = Constants.ExtraBig},
 						new Setter{Property = Label.FontFamilyProperty, Value =  Constants.FontFace},
 						new Setter{Property = Label.FontAttributesProperty, Value = FontAttributes.Bold},
-						new Setter{Property = Label.VerticalOptionsProperty, Value = TextAlignment.Center},
+						new Setter{Property = Label.VerticalOptionsProperty, Value = LayoutOptions.Center},
 						new Setter{Property = Label.HorizontalTextAlignmentProperty, Value = TextAlignment.Center},
 					}
                 };
@@ -1381,7 +1381,7 @@ namespace Crowd.Alerting.Helpers
 						new Setter{Property = Label.FontSizeProperty, Value = Constants.Big},
 						new Setter{Property = Label.FontFamilyProperty, Value =  Constants.FontFace},
 						new Setter{Property = Label.FontAttributesProperty, Value = FontAttributes.Bold},
-						new Setter{Property = Label.VerticalOptionsProperty, Value = TextAlignment.Center},
+						new Setter{Property = Label.VerticalOptionsProperty, Value = LayoutOptions.Center},
 						new Setter{Property = Label.HorizontalTextAlignmentProperty, Value = TextAlignment.Center},
 					}
                 };
@@ -1403,7 +1403,7 @@ namespace Crowd.Alerting.Helpers
 						new Setter{Property = Label.FontSizeProperty, Value = Constants.Big},
 						new Setter{Property = Label.FontFamilyProperty, Value =  Constants.FontFace},
 						new Setter{Property = Label.FontAttributesProperty, Value = FontAttributes.Bold},
-						new Setter{Property = Label.VerticalOptionsProperty, Value = TextAlignment.Center},
+						new Setter{Property = Label.VerticalOptionsProperty, Value = LayoutOptions.Center},
 						new Setter{Property = Label.HorizontalTextAlignmentProperty, Value = TextAlignment.Center},
 					}
                 };
@@ -1426,7 +1426,7 @@ namespace Crowd.Alerting.Helpers
 						new Setter{Property = Entry.FontSizeProperty, Value = Constants.Big},
 						new Setter{Property = Entry.FontFamilyProperty, Value =  Constants.FontFace},
 						new Setter{Property = Entry.FontAttributesProperty, Value = FontAttributes.None},
-						new Setter{Property = Entry.VerticalOptionsProperty, Value = TextAlignment.Center},
+						new Setter{Property = Entry.VerticalOptionsProperty, Value = LayoutOptions.Center},
 						new Setter{Property = Entry.HorizontalTextAlignmentProperty, Value = TextAlignment.Center},
 						}
                 };
@@ -1450,7 +1450,7 @@ namespace Crowd.Alerting.Helpers
 						new Setter{Property = Entry.FontSizeProperty, Value = Constants.Medium},
 						new Setter{Property = Entry.FontFamilyProperty, Value =  Constants.FontFace},
 						new Setter{Property = Entry.FontAttributesProperty, Value = FontAttributes.None},
-						new Setter{Property = Entry.VerticalOptionsProperty, Value = TextAlignment.Center},
+						new Setter{Property = Entry.VerticalOptionsProperty, Value = LayoutOptions.Center},
 						new Setter{Property = Entry.HorizontalTextAlignmentProperty, Value = TextAlignment.Start},
 						}
                 };
@@ -1472,7 +1472,7 @@ namespace Crowd.Alerting.Helpers
 						new Setter{Property = Entry.FontSizeProperty, Value = Constants.Small},
 						new Setter{Property = Entry.FontFamilyProperty, Value =  Constants.FontFace},
 						new Setter{Property = Entry.FontAttributesProperty, Value = FontAttributes.None},
-						new Setter{Property = Entry.VerticalOptionsProperty, Value = TextAlignment.Center},
+						new Setter{Property = Entry.VerticalOptionsProperty, Value = LayoutOptions.Center},
 						new Setter{Property = Entry.HorizontalTextAlignmentProperty, Value = TextAlignment.Start},
 					}
 				};
@@ -1494,7 +1494,7 @@ namespace Crowd.Alerting.Helpers
 						new Setter{Property = Entry.FontSizeProperty, Value = Constants.Medium},
 						new Setter{Property = Entry.FontFamilyProperty, Value =  Constants.FontFace},
 						new Setter{Property = Entry.FontAttributesProperty, Value = FontAttributes.None},
-						new Setter{Property = Entry.VerticalOptionsProperty, Value = TextAlignment.Center},
+						new Setter{Property = Entry.VerticalOptionsProperty, Value = LayoutOptions.Center},
 						new Setter{Property = Entry.HorizontalTextAlignmentProperty, Value = TextAlignment.Center}
 						}
                 };
@@ -1515,7 +1515,7 @@ namespace Crowd.Alerting.Helpers
 						new Setter{Property = Entry.FontSizeProperty, Value = 18},
 						new Setter{Property = Entry.FontFamilyProperty, Value =  Constants.FontFace},
 						new Setter{Property = Entry.FontAttributesProperty, Value = FontAttributes.None},
-						new Setter{Property = Entry.VerticalOptionsProperty, Value = TextAlignment.Center},
+						new Setter{Property = Entry.VerticalOptionsProperty, Value = LayoutOptions.Center},
 						new Setter{Property = Entry.HorizontalTextAlignmentProperty, Value = TextAlignment.Center}
 						}
                 };
