@@ -14,7 +14,7 @@ namespace Crowd.Alerting.Helpers
         {
             foreach (CultureInfo culture in CultureInfo.GetCultures(CultureTypes.SpecificCultures))
             {
-                var region = new RegionInfo(culture.LCID);
+                var region = new RegionInfo(culture.Name);
                 if (region.ISOCurrencySymbol == code.ToUpper())
                     return region.CurrencySymbol;
             }
