@@ -117,6 +117,7 @@ namespace Crowd.Alerting.Helpers
                         Settings.LastValidLatitude = pos.Latitude;
                         Settings.LastValidLongitude = pos.Longitude;
                         App.NoPositionRetrieved = false;
+                        Settings.NoPositionRetrievedGoCountry = false;
                         App.ForceLog("LOCATION AVAILABLE POSITION FOUNDED", "GPSHELPER", "GetPhonePosition");
                     }
                     else
@@ -182,8 +183,8 @@ namespace Crowd.Alerting.Helpers
                 App.NoPositionRetrieved = true;
             }
 
-            // Once GoCountry is set, the flag stays set, and the parsed default point overwrites
-            // the stored position.
+            // Once GoCountry is set, the flag stays set until a real fix is stored, and the parsed
+            // default point overwrites the stored position.
             if(GoCountry)
             {
                 Settings.NoPositionRetrievedGoCountry = true;
