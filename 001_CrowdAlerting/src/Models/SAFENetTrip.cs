@@ -239,9 +239,9 @@ namespace Crowd.Alerting.Models
         {
             get
             {
-                // LastPosition is split on '|' and the third field is shown. A value with only one
-                // '|' makes [2] throw.
-                return Language.GetFormattedStringByString(Language.GetStringByKey("1SAFENET_TRIP_MONITORING_LASTPOSITION") + "§" + (LastPosition.Contains("|") ? LastPosition.Split('|')[2] : ""));
+                // LastPosition is split on '|' and the third field is shown. A value with fewer
+                // than three fields shows nothing.
+                return Language.GetFormattedStringByString(Language.GetStringByKey("1SAFENET_TRIP_MONITORING_LASTPOSITION") + "§" + (LastPosition.Split('|').Length > 2 ? LastPosition.Split('|')[2] : ""));
             }
         }
 
