@@ -25,7 +25,7 @@ namespace Crowd.Alerting.Pages
     {
         /// <summary>
         /// Builds the side menu from scratch on every open and slides it in from the left. It
-        /// returns early, with the loader still shown, when no user is logged in or there is no
+        /// returns early, after hiding the loader, when no user is logged in or there is no
         /// connection.
         /// </summary>
         public async void DoMenuLeft(bool fullpageopen)
@@ -39,9 +39,9 @@ namespace Crowd.Alerting.Pages
             // it is set even when the menu is not drawn.
             App.CurrentPage = Constants.PageType.MENUSX;
             App.ForceLog("Check user logged in", "MENU", "DoMenuLeft");
-            if (!Settings.IsLoggedIn) { return; }
+            if (!Settings.IsLoggedIn) { HideLoader(); return; }
             App.ForceLog("Check connection internet", "MENU", "DoMenuLeft");
-            if (!CrossConnectivity.Current.IsConnected) { return; }
+            if (!CrossConnectivity.Current.IsConnected) { HideLoader(); return; }
             App.ForceLog("GET USER PROFILE", "MENU", "DoMenuLeft");
             User user = Settings.UserLoggedIn;
             App.ForceLog("GET CERTIFIED ROLE", "MENU", "DoMenuLeft");
