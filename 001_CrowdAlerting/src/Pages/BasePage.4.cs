@@ -31,14 +31,15 @@ namespace Crowd.Alerting.Pages
             CloseLeft = false;
             App.CloseAllMenu = false;
             // The loader is shown before the sign-in and connectivity checks; those early returns
-            // leave it visible.
+            // hide it again.
             ShowLoader();
             preselectedAddressForZone = string.Empty;
             App.CurrentPage = Constants.PageType.MENUZONE;
 
-            if (!Helpers.Settings.IsLoggedIn) return;
+            if (!Helpers.Settings.IsLoggedIn) { HideLoader(); return; }
             if (!CrossConnectivity.Current.IsConnected)
             {
+                HideLoader();
                 return;
             }
 
@@ -452,8 +453,7 @@ namespace Crowd.Alerting.Pages
             {
                 ShowLoader();
                 // SelectedIndex is -1 when nothing is picked; the indexer then throws and the
-                // empty catch below ends the method without a message and with the loader still
-                // shown.
+                // catch below shows an error and hides the loader.
                 var newZoneAddress = zoneAddresses[pkAddresses.SelectedIndex];
 
                 var UserID = Helpers.Settings.UserLoggedIn.ID;
@@ -502,20 +502,22 @@ namespace Crowd.Alerting.Pages
                         // failure it stays open for another try.
                         HideCustomAlert();
                         OpenMenuZone();
-                    }
 
-                    //re-pulizia box
-                    preselectedAddressForZone = string.Empty;
-                    txtNewZoneName.Text = string.Empty;
-                    txtNewZoneAddress.Text = string.Empty;
-                    ZoneFromSearch = false;
-                    zoneAddresses = new List<ZoneAddress>();
-                    pkAddresses = new Picker();
+                        //re-pulizia box
+                        preselectedAddressForZone = string.Empty;
+                        txtNewZoneName.Text = string.Empty;
+                        txtNewZoneAddress.Text = string.Empty;
+                        ZoneFromSearch = false;
+                        zoneAddresses = new List<ZoneAddress>();
+                        pkAddresses = new Picker();
+                    }
                     HideLoader();
                 }
             }
             catch (Exception)
             {
+                ShowError(Language.GetStringByKey("MAP_NewZone_NoValidAddressFound"));
+                HideLoader();
             }
         }
 
