@@ -54,17 +54,17 @@ namespace Crowd.Alerting.Pages
                 {
                     new ColumnDefinition
                     {
-                        // The columns are fixed at 15, 65 and 20 units wide, holding the icon, the
-                        // text and the delete button in that order.
-                        Width = new GridLength(15, GridUnitType.Absolute),
+                        // The columns take 15, 65 and 20 parts of the row width, holding the icon,
+                        // the text and the delete button in that order.
+                        Width = new GridLength(15, GridUnitType.Star),
                     },
                     new ColumnDefinition
                     {
-                        Width = new GridLength(65, GridUnitType.Absolute),
+                        Width = new GridLength(65, GridUnitType.Star),
                     },
                     new ColumnDefinition
                     {
-                        Width = new GridLength(20, GridUnitType.Absolute),
+                        Width = new GridLength(20, GridUnitType.Star),
                     },
                 },
             };
@@ -152,15 +152,15 @@ namespace Crowd.Alerting.Pages
                 {
                     new ColumnDefinition
                     {
-                        Width = new GridLength(15, GridUnitType.Absolute),
+                        Width = new GridLength(15, GridUnitType.Star),
                     },
                     new ColumnDefinition
                     {
-                        Width = new GridLength(60, GridUnitType.Absolute),
+                        Width = new GridLength(60, GridUnitType.Star),
                     },
                     new ColumnDefinition
                     {
-                        Width = new GridLength(25, GridUnitType.Absolute),
+                        Width = new GridLength(25, GridUnitType.Star),
                     },
                 },
             };
