@@ -418,17 +418,18 @@ namespace Crowd.Alerting.Pages
                 ShowOffline();
             }
 
-            CrossConnectivity.Current.ConnectivityChanged += (sender, e) =>
+        }
+
+        private void OnConnectivityChanged(object sender, ConnectivityChangedEventArgs e)
+        {
+            if (e.IsConnected)
             {
-                if (e.IsConnected)
-                {
-                    HideCustomAlert();
-                }
-                else
-                {
-                    ShowOffline();
-                }
-            };
+                HideCustomAlert();
+            }
+            else
+            {
+                ShowOffline();
+            }
         }
 
         private void SwipeMainContent_Swiped(object sender, SwipedEventArgs e)
@@ -450,6 +451,7 @@ namespace Crowd.Alerting.Pages
             App.OnSleepHandler -= OnSleep;
             App.OnResumeHandler -= OnResume;
             Settings.LastPushDidChange -= CheckUnsolved;
+            CrossConnectivity.Current.ConnectivityChanged -= OnConnectivityChanged;
         }
         protected void OnSleep()
         {
@@ -471,6 +473,7 @@ namespace Crowd.Alerting.Pages
             App.OnResumeHandler += OnResume;
 
             Settings.LastPushDidChange += CheckUnsolved;
+            CrossConnectivity.Current.ConnectivityChanged += OnConnectivityChanged;
 
             // Runs once on every appearance, because pending items may have changed while the page
             // was hidden.
