@@ -62,6 +62,10 @@ namespace Crowd.Alerting.Pages.Cyberbullying
                 // "VIEWED".
                 tabControl.ItemSelected = ViewModel.TabOptions[1];
             }
+            else
+            {
+                tabControl.ItemSelected = ViewModel.TabOptions[0];
+            }
 
             LoaderView.IsVisible = false;
         }
