@@ -45,11 +45,10 @@ namespace Crowd.Alerting.Pages.Cyberbullying
                     // "dd/MM/yyyy-dd/MM/yyyy", e.g. "01/02/2024-10/02/2024". A part that does not
                     // match this format throws inside an async void method.
                     var dates = safeinternetRange.Split('-').Select(x => DateTime.ParseExact(x, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture)).ToList();
-                    // DateTime.Now keeps its time of day while the bounds are midnight, so the
-                    // last day counts only at exactly 00:00. With "01/02/2024-10/02/2024", 10/02
-                    // at 09:00 is already outside the range. With a single date and no '-', first
-                    // and last are the same date.
-                    if (DateTime.Now >= dates.FirstOrDefault().Date && DateTime.Now <= dates.LastOrDefault().Date)
+                    // The end bound is compared by date only, so the whole last day counts.
+                    // With "01/02/2024-10/02/2024", 10/02 at 09:00 is still inside the range. With
+                    // a single date and no '-', first and last are the same date.
+                    if (DateTime.Now >= dates.FirstOrDefault().Date && DateTime.Now.Date <= dates.LastOrDefault().Date)
                     {
                         ViewModel.PromotionPopupIsVisible = true;
                     }
