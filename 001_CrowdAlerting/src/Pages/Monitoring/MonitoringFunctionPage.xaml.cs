@@ -99,6 +99,8 @@ namespace Crowd.Alerting.Pages.Monitoring
             // false.
             App.TripStarted = true;
 
+            InizializeMonitoringTimer();
+
             if (ViewModel.Monitoring != null)
             {
                 // If the next confirmation time already passed, for example while the app was
@@ -111,8 +113,6 @@ namespace Crowd.Alerting.Pages.Monitoring
                     }
                 }
             }
-
-            InizializeMonitoringTimer();
         }
 
         private void InizializeMonitoringTimer()
@@ -341,7 +341,7 @@ namespace Crowd.Alerting.Pages.Monitoring
             }
             else
             {
-                ViewModel.Monitoring.TimerPressLetterUpdating = (timerIntervallTotal - answertimer.CountTick).ToString();
+                ViewModel.Monitoring.TimerPressLetterUpdating = (TimeToAnswer - answertimer.CountTick).ToString();
             }
         }
         public void LoadForSelectLetter()
@@ -510,6 +510,11 @@ namespace Crowd.Alerting.Pages.Monitoring
                     Device.BeginInvokeOnMainThread(() =>
                     {
                         HideLoader();
+                        if (configUpdate.Tipology == UpdateMonitoring.UpdateType.ALARM)
+                        {
+                            MessageBoxContentView.IsVisible = true;
+                            ShowSnackBarAlarmSent();
+                        }
                     });
                 }
                 else
@@ -520,29 +525,23 @@ namespace Crowd.Alerting.Pages.Monitoring
                     {
                         Device.BeginInvokeOnMainThread(() =>
                         {
+                            HideLoader();
                             ShowSnackBarError(Language.GetStringByKey("MONITORING_TRIP_MONITORING_ERROR_ALARM_NOTSENT"));
                         });
                     }
                 }
             });
 
-            // For an alarm or a close, the message box and snackbar are shown at once, without
+            // For a close, the message box and snackbar are shown at once, without
             // waiting for the server result from the task above. Those snackbars then close the
             // page.
-            if (configUpdate.Tipology == UpdateMonitoring.UpdateType.ALARM || configUpdate.Tipology == UpdateMonitoring.UpdateType.CLOSE)
+            if (configUpdate.Tipology == UpdateMonitoring.UpdateType.CLOSE)
             {
                 Device.BeginInvokeOnMainThread(() =>
                 {
                     HideLoader();
                     MessageBoxContentView.IsVisible = true;
-                    if (configUpdate.Tipology == UpdateMonitoring.UpdateType.ALARM)
-                    {
-                        ShowSnackBarAlarmSent();
-                    }
-                    else if (configUpdate.Tipology == UpdateMonitoring.UpdateType.CLOSE)
-                    {
-                        ShowSnackBarClose();
-                    }
+                    ShowSnackBarClose();
                 });
             }
         }
@@ -731,6 +730,8 @@ namespace Crowd.Alerting.Pages.Monitoring
             // Stopping the timers keeps them from firing after the page has left the navigation
             // stack.
             timerUpdateTrip?.Stop();
+            timerUpdateFollowInfo?.Stop();
+            answertimer?.Stop();
             PopToPage(typeof(NewMapPage));
         }
 
