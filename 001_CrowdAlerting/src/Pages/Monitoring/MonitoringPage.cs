@@ -593,8 +593,6 @@ namespace Crowd.Alerting.Pages.Monitoring
             TripLayout1.SetBinding(Label.IsVisibleProperty, new Binding("ActiveFirstViewTrip", source: ViewModel.Monitoring));
             this.letterLayout1SafeNet.Children.Add(TripLayout1);
 
-            MainLayout1SafeNET.Children.Add(this.letterLayout1SafeNet);
-
             //#################################
             //BUTTON CONFIRMED LETTER
             //##############################
@@ -916,8 +914,8 @@ namespace Crowd.Alerting.Pages.Monitoring
         #endregion
 
         /// <summary>
-        /// Ends the trip view. It stops the foreground service on Android, the waiting and GPS
-        /// timers, and pops the modal page.
+        /// Ends the trip view. It stops the foreground service on Android and all the timers,
+        /// detaches the app sleep and resume events, and pops the modal page.
         /// </summary>
         void ClosePage()
         {
@@ -928,6 +926,11 @@ namespace Crowd.Alerting.Pages.Monitoring
             App.TripStarted = false;
             timerCheckLetter?.Stop();
             timerUpdateTrip?.Stop();
+            answertimer?.Stop();
+            timerUpdateFollowInfo?.Stop();
+            timerUpdateFollow?.Stop();
+            App.OnSleepHandler -= App_OnSleepHandler;
+            App.OnResumeHandler -= App_OnResumeHandler;
 
             Application.Current.MainPage.Navigation.PopModalAsync();
             Dispose();
@@ -1119,7 +1122,7 @@ namespace Crowd.Alerting.Pages.Monitoring
             }
             else
             {
-                ViewModel.Monitoring.TimerPressLetterUpdating = (timerIntervallTotal - answertimer.CountTick).ToString();
+                ViewModel.Monitoring.TimerPressLetterUpdating = (TimeToAnswer - answertimer.CountTick).ToString();
             }
         }
 
@@ -1601,6 +1604,9 @@ namespace Crowd.Alerting.Pages.Monitoring
             // the sleep handler, so it is meaningful only after a sleep event.
             var ts = Convert.ToInt32((DateTime.Now - timeSleepAPP).TotalSeconds);
 
+            if (timerCheckLetter == null)
+                return;
+
             var offset = timerCheckLetter.CountTick;
 
             // Past the request interval plus the answer time means the person missed the
@@ -1660,9 +1666,9 @@ namespace Crowd.Alerting.Pages.Monitoring
 
                         // Sets the answer timer to the seconds already spent in the answer window,
                         // so the countdown resumes where it would have been. Example: RequestTime
-                        // 60, TimeToAnswer 30, offset 50, ts 20 gives 30 + (60 - 70) = 20 ticks
-                        // used and 10 seconds shown as left.
-                        answertimer.CountTick = this.TimeToAnswer + (ViewModel.Monitoring.RequestTime - (ts + offset));
+                        // 60, TimeToAnswer 30, offset 50, ts 20 gives (20 + 50) - 60 = 10 ticks
+                        // used and 20 seconds shown as left.
+                        answertimer.CountTick = (ts + offset) - ViewModel.Monitoring.RequestTime;
                         // Called directly so the label updates now rather than one tick later.
                         this.LoadTimerAnswer();
                     }
