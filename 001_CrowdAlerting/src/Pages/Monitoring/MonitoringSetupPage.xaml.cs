@@ -88,6 +88,11 @@ namespace Crowd.Alerting.Pages.Monitoring
                 // A letter is required only when the letter picker is shown and the config asks
                 // for a code; Code stays empty until a letter is tapped.
                 ViewModel.ErrorSelectLetter = ViewModel.ViewSelectLetter && string.IsNullOrEmpty(CreateMonitoringConf.Code) && MonitoringConfigApp.Code;
+                if (ViewModel.ViewInsertTime)
+                {
+                    // With manual entry the minutes are read again on every confirm.
+                    CreateMonitoringConf.Time = null;
+                }
                 if (!CreateMonitoringConf.Time.HasValue && ViewModel.MonitoringMinute != 0)
                 {
                     // Minutes typed by the user become seconds here, e.g. 15 minutes gives 900.
