@@ -582,7 +582,7 @@ namespace Crowd.Alerting.Pages.Monitoring {
                     entryMain = new Entry() {
                         HorizontalOptions = LayoutOptions.FillAndExpand,
                         VerticalOptions = LayoutOptions.CenterAndExpand,
-                        MaxLength = aiItem.MaxChar ?? default(int),
+                        MaxLength = aiItem.MaxChar ?? int.MaxValue,
                     };
                     // Values are stored as the user types, and they are checked again on Confirm.
                     // This keeps infoValues up to date even if Confirm is never pressed.
@@ -647,24 +647,24 @@ namespace Crowd.Alerting.Pages.Monitoring {
                 BorderColor = Constants.LightBlue,
                 BorderWidth = 1
             };
-            // Every field is checked so that each failing one is highlighted. eHConfirm runs if
-            // any single field returns true, even when other fields fail.
+            // Every field is checked so that each failing one is highlighted. eHConfirm runs only
+            // when no field fails.
             ConfirmButton.Clicked += (se, e) => {
-                bool confirm = false;
+                bool confirm = true;
                 foreach (var (aiEntry, aiEditor, aiPicker, aiItem2) in mappingEntry) {
                     if (aiEntry != null) {
-                        if (EntryChanged(infoValues, aiEntry, aiItem2)) {
-                            confirm = true;
+                        if (!EntryChanged(infoValues, aiEntry, aiItem2)) {
+                            confirm = false;
                         }
                     }
                     if (aiEditor != null) {
-                        if (EntryChanged(infoValues, aiEditor, aiItem2)) {
-                            confirm = true;
+                        if (!EntryChanged(infoValues, aiEditor, aiItem2)) {
+                            confirm = false;
                         }
                     }
                     if (aiPicker != null) {
-                        if (PickerChanged(infoValues, aiPicker, aiItem2)) {
-                            confirm = true;
+                        if (!PickerChanged(infoValues, aiPicker, aiItem2) && aiItem2.MandatoryField) {
+                            confirm = false;
                         }
                     }
                 }
