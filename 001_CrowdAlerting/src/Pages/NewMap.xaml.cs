@@ -384,9 +384,9 @@ namespace Crowd.Alerting.Pages
             double LATKm = 110.574 * regionVisible.LatitudeDegrees;
             // The span is halved into a half-height and half-width in kilometres, then turned back
             // into degree offsets around the centre to build the north, east, south and west
-            // bounds sent to the POI query. Math.Cos takes radians, while LatitudeDegrees here is
-            // a span in degrees, so the cosine term is computed on that span value as written.
-            double LONKm = 111.320 * System.Math.Cos(regionVisible.LatitudeDegrees) * regionVisible.LongitudeDegrees;
+            // bounds sent to the POI query. Math.Cos takes radians, so the centre latitude is
+            // converted from degrees before the cosine term is computed.
+            double LONKm = 111.320 * System.Math.Cos(regionVisible.Center.Latitude * System.Math.PI / 180.0) * regionVisible.LongitudeDegrees;
 
             // Halving turns the full visible span into the distance from the centre to each edge.
             // For example, a 0.2 degree latitude span gives 110.574 * 0.2 = 22.11 km, so each edge
@@ -447,11 +447,14 @@ namespace Crowd.Alerting.Pages
                         // right after the popup is built.
                         if (App.MonitoringConfigsCertUser.Any(x => !x.UserTypology.Any()) && !Settings.ViewAlertDefineTypologiesMonitoring)
                         {
-                            MessageBoxContentView.IsVisible = true;
-                            MessageBoxContentView.Content = PopupView.ShowAlarmMonitoring(Language.GetStringByKey("MONITORING_CONFIG_TITLE_MSG_DEFINETYPOLOGIES"), Language.GetStringByKey("MONITORING_CONFIG_MSG_DEFINETYPOLOGIES"), "OK", (se, even) =>
+                            Device.BeginInvokeOnMainThread(() =>
                             {
-                                OpenDefineTipologiesPage();
-                            }, Constants.Blue, Constants.White);
+                                MessageBoxContentView.IsVisible = true;
+                                MessageBoxContentView.Content = PopupView.ShowAlarmMonitoring(Language.GetStringByKey("MONITORING_CONFIG_TITLE_MSG_DEFINETYPOLOGIES"), Language.GetStringByKey("MONITORING_CONFIG_MSG_DEFINETYPOLOGIES"), "OK", (se, even) =>
+                                {
+                                    OpenDefineTipologiesPage();
+                                }, Constants.Blue, Constants.White);
+                            });
                             Settings.ViewAlertDefineTypologiesMonitoring = true;
                         }
                     }
