@@ -115,9 +115,15 @@ namespace Crowd.Alerting.Pages
                 {
                     // Minutes and seconds are folded into one count of seconds, with an empty
                     // field counting as zero. For example 2 minutes and 30 seconds give 2 * 60 +
-                    // 30 = 150. Convert.ToInt32 throws on text that is not a whole number.
-                    monitoringConfigUserTyp.RequestTime = Convert.ToInt32(string.IsNullOrEmpty(txtMinute.Text) ? "0" : txtMinute.Text) * 60 +
-                        Convert.ToInt32(string.IsNullOrEmpty(txtSeconds.Text) ? "0" : txtSeconds.Text);
+                    // 30 = 150. Text that is not a whole number is cleared and marked in red.
+                    if (!int.TryParse(string.IsNullOrEmpty(txtMinute.Text) ? "0" : txtMinute.Text, out int minutes) |
+                        !int.TryParse(string.IsNullOrEmpty(txtSeconds.Text) ? "0" : txtSeconds.Text, out int seconds))
+                    {
+                        txtMinute.Text = txtSeconds.Text = null;
+                        txtMinute.PlaceholderColor = txtSeconds.PlaceholderColor = Color.Red;
+                        return;
+                    }
+                    monitoringConfigUserTyp.RequestTime = minutes * 60 + seconds;
 
                     monitoringConfigUserTyp.Name = txtTypologyName.Text;
 
@@ -340,10 +346,10 @@ namespace Crowd.Alerting.Pages
 
         protected override bool OnBackButtonPressed()
         {
-            // Pops the page itself and also returns the base result; the base handler can run its
-            // own back navigation too.
+            // Pops the page itself and reports the press as handled, so no other back navigation
+            // runs.
             Navigation.PopAsync();
-            return base.OnBackButtonPressed();
+            return true;
         }
 
         private async void BtnRefuseLink_Clicked(object sender, EventArgs e)
