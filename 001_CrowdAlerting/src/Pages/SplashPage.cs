@@ -19,6 +19,7 @@ namespace Crowd.Alerting.Pages
     {
         DateTime dtStart;
         DateTime dtEnd;
+        bool userInfoLoaded;
         Label lblLanguage = new Label();
         Label lblRegister = new Label();
         StackLayout MAINLayoutSplash = new StackLayout();
@@ -335,7 +336,7 @@ namespace Crowd.Alerting.Pages
                         App.ForceLog("Check Settings.IsLoggedIn - Check Badge and push", "SPLASHPAGE", "FirstRun");
                         // Until the personal info is marked as set, the user's server profile
                         // decides the next page. If the profile request fails, UserAddressIsNeeded
-                        // returns false, so the flag gets set and the user goes home.
+                        // returns false, so the user goes home and the flag stays unset.
                         if (!Settings.PersonalInfoAlreadySet)
                         {
                             if (await UserAddressIsNeeded())
@@ -344,7 +345,10 @@ namespace Crowd.Alerting.Pages
                             }
                             else
                             {
-                                Settings.PersonalInfoAlreadySet = true;
+                                if (userInfoLoaded)
+                                {
+                                    Settings.PersonalInfoAlreadySet = true;
+                                }
                                 App.DoHome();
                             }
                         }
@@ -415,12 +419,14 @@ namespace Crowd.Alerting.Pages
         /// </summary>
         public async Task<bool> UserAddressIsNeeded()
         {
+            userInfoLoaded = false;
             using (var service = new ApiService())
             {
                 var response = await service.GetInfoUser();
                 if (response != null &&
                     response.IsValid && response.Data != null)
                 {
+                    userInfoLoaded = true;
                     return string.IsNullOrEmpty(response.Data.Address) || string.IsNullOrEmpty(response.Data.Email);
                 }
             }
