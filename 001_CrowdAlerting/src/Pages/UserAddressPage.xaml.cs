@@ -39,13 +39,21 @@ namespace Crowd.Alerting.Pages
             // User data is reloaded on every appearance, including when returning from a popped
             // page.
             ViewModel.GetInfoUser();
+            App.ServiceLocation.LocationUpdated -= Service_LocationUpdated;
+            App.ServiceLocation.LocationUpdated += Service_LocationUpdated;
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            App.ServiceLocation.LocationUpdated -= Service_LocationUpdated;
         }
 
         private void StartStopTrackingOpendedApp()
         {
             App.ServiceLocation = DependencyService.Get<ILocationManager>();
-            // The handler is attached to the shared App.ServiceLocation and is never detached in
-            // this class, so each new instance of this page adds another subscriber.
+            // The handler is attached to the shared App.ServiceLocation while the page shows and
+            // detached when it disappears; tracking itself stays on for the other pages.
             App.ServiceLocation.LocationUpdated += Service_LocationUpdated;
             App.ServiceLocation.StartStopTracking(true);
 
