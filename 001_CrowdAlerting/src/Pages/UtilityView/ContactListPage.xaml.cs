@@ -71,8 +71,8 @@ namespace Crowd.Alerting.Pages.UtilityView
 
         protected override bool OnBackButtonPressed()
         {
-            Navigation.PopAsync();
-            return base.OnBackButtonPressed();
+            Navigation.PopModalAsync();
+            return true;
         }
     }
 }
