@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using System.Threading;
+using System.Globalization;
 using Xamarin.Forms;
 using Crowd.Alerting.Services;
 using System.Net;
@@ -297,8 +298,8 @@ namespace Crowd.Alerting.ViewModels
                     // if truncated value is equal to itself, then we should try with other separator
                     if (Math.Truncate(lat) == lat)
                     {
-                        lat = Convert.ToDouble(LAT.Replace(",", "."));
-                        lon = Convert.ToDouble(LON.Replace(",", "."));
+                        lat = Convert.ToDouble(LAT.Replace(",", "."), CultureInfo.InvariantCulture);
+                        lon = Convert.ToDouble(LON.Replace(",", "."), CultureInfo.InvariantCulture);
                     }
                 }
                 catch
