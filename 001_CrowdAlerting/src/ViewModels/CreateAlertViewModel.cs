@@ -329,9 +329,9 @@ namespace Crowd.Alerting.ViewModels
             List<AlertCategory> list4 = App.Categories.Where(j => ret.PersonalCategoryList?.Select(x => x.ID.ToString()).ToList().Contains(j.ID) == true).ToList();
             List<AlertCategory> list5 = App.Categories.Where(j => ret.EventsCategoryList?.Select(x => x.ID.ToString()).ToList().Contains(j.ID) == true).ToList();
 
-            // ModuleCategories is used here with no null check, unlike the Union above, so a
-            // response without it throws at this point.
-            foreach (var item in ret.ModuleCategories)
+            // ModuleCategories may be missing, as in the Union above; then no module groups are
+            // added.
+            foreach (var item in ret.ModuleCategories ?? Enumerable.Empty<AlertModuleCategory>())
             {
                 // A module group may end up empty. The heading is a localization key built from
                 // the module title with an "MC_" prefix.
