@@ -253,8 +253,8 @@ namespace Crowd.Alerting.ViewModels
                             // value is parsed again with a dot as the decimal mark.
                             if (Math.Truncate(latit) == latit)
                             {
-                                latit = Convert.ToDouble(LAT.Replace(",", "."));
-                                longit = Convert.ToDouble(LON.Replace(",", "."));
+                                latit = Convert.ToDouble(LAT.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
+                                longit = Convert.ToDouble(LON.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
                             }
                         }
                         catch
@@ -334,8 +334,8 @@ namespace Crowd.Alerting.ViewModels
                     // inside the catch is not caught and escapes to the caller.
                     if (Math.Truncate(latit) == latit)
                     {
-                        latit = Convert.ToDouble(LAT.Replace(",", "."));
-                        longit = Convert.ToDouble(LON.Replace(",", "."));
+                        latit = Convert.ToDouble(LAT.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
+                        longit = Convert.ToDouble(LON.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
                     }
                 }
                 catch
