@@ -121,10 +121,9 @@ namespace Crowd.Alerting.ViewModels
                     if (App.Shared.MainPage.Navigation.ModalStack.Any(x => x is MonitoringPage))
                     {
                         var pageMonitoring = (MonitoringPage)App.Shared.MainPage.Navigation.ModalStack.LastOrDefault(x => x is MonitoringPage);
-                        // No request is shown for a monitoring the user already follows. This
-                        // assumes MonitoringFollowed has been loaded, because a null list would
-                        // throw here.
-                        if (!pageMonitoring.ViewModel.MonitoringFollowed.Any(x => x.ID == idMonitoring))
+                        // No request is shown for a monitoring the user already follows. A list
+                        // that has not been loaded yet counts as following nothing.
+                        if (pageMonitoring.ViewModel.MonitoringFollowed?.Any(x => x.ID == idMonitoring) != true)
                         {
                             pageMonitoring.Show1SAFERequestFollow(idMonitoring, push);
                         }
