@@ -113,6 +113,7 @@ namespace Android.App
         {
             readonly Notification n = new Notification();
 
+            public Builder(Context context) { }
             public Builder(Context context, string channelId) { n.ChannelId = channelId; }
 
             public Builder SetContentTitle(string title) { n.Title = title; return this; }

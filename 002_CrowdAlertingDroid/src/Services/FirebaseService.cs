@@ -83,7 +83,7 @@ namespace Crowd.Alerting.Droid.Services
 
             // On Android 8+ the "IXRANO" channel has to exist when notifying, or the
             // notification is not shown.
-            Android.App.Notification.Builder notificationBuilder = new Android.App.Notification.Builder(this, "IXRANO")
+            Android.App.Notification.Builder notificationBuilder = new Android.App.Notification.Builder(this)
                 .SetContentTitle(messageTitle)
                 .SetSmallIcon(2131165405)
                 .SetContentText(messageBody)

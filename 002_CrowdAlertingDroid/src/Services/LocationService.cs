@@ -39,11 +39,15 @@ namespace Crowd.Alerting.Droid.Services
         {
             base.OnStartCommand(intent, flags, startId);
 
-            StartForeground(NotificationId, new Notification.Builder(this, "IXRANO")
+            var notificationBuilder = new Notification.Builder(this)
                 .SetContentTitle(Language.GetStringByKey("MONITORING_SERVICE_RUNNING"))
                 .SetSmallIcon(2131165405)
-                .SetOngoing(true)
-                .Build());
+                .SetOngoing(true);
+            if ((int)Android.OS.Build.VERSION.SdkInt >= (int)Android.OS.BuildVersionCodes.O)
+            {
+                notificationBuilder.SetChannelId("IXRANO");
+            }
+            StartForeground(NotificationId, notificationBuilder.Build());
 
             var commandResult = StartCommandResult.StickyCompatibility;
 
