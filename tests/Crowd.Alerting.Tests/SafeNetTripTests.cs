@@ -132,6 +132,8 @@ namespace Crowd.Alerting.Tests
             Assert.Contains(AndroidDevice.Tray, n => n.Ongoing && n.Title == "Trip in progress"); // a foreground service
 
             Assert.True(phone.WaitFor("tap \"K\"", 20), phone.Screen); // the check-in: the letter among others
+            phone.Do("wait 2");
+            Assert.True(Regex.IsMatch(phone.Screen, @"(?m)^\s*5\d\s*$"), phone.Screen); // the seconds left of the 60 to answer
             phone.Tap("tap \"K\"");
             Assert.True(Until(() => trip.Status == "ANSWER_CODE_OK"), trip.Status);
             Assert.Empty(Pushes(token)); // followers hear only of errors on this trip
@@ -179,9 +181,15 @@ namespace Crowd.Alerting.Tests
             phone.Tap("tap \"B\"");
             phone.Tap("Start");
             phone.AssertOn("MonitoringFunctionPage");
-            phone.Tap("Send alarm");
-            Assert.Contains("Your contacts have been warned.", phone.Screen);
             var trip = TestServer.Store.Trips.Single(t => t.IDUser == me.ID);
+            lock (TestServer.Store.Sync) TestServer.Store.Trips.Remove(trip); // the server can't find the trip: the alarm is not sent
+            phone.Tap("Send alarm");
+            Assert.True(phone.WaitFor("The alarm could not be sent."), phone.Screen);
+            phone.Do("wait 4");
+            phone.AssertOn("MonitoringFunctionPage"); // still open to send it again
+            lock (TestServer.Store.Sync) TestServer.Store.Trips.Add(trip);
+            phone.Tap("Send alarm");
+            Assert.True(phone.WaitFor("Your contacts have been warned."), phone.Screen);
             Assert.True(Until(() => trip.Status == "ALARM"), trip.Status);
             Assert.Contains(Pushes(token), p => p["alerttype"] == "MONITORING_ERROR" && p["idobject"] == trip.ID.ToString());
         }
@@ -227,12 +235,16 @@ namespace Crowd.Alerting.Tests
             var dir = NewDir();
             using (var phone = Open(me, dir))
                 StartTrip(phone, "Follow me", letter: null);
+            var trip = TestServer.Store.Trips.Single(t => t.IDUser == me.ID);
+            lock (TestServer.Store.Sync) trip.DateNextConfirmation = DateTime.Now.AddSeconds(-10); // the check-in fell due while the app was closed
             using (var phone = new TestPhone(dir))
             {
                 phone.AssertOn("MonitoringFunctionPage");
+                Assert.True(phone.WaitFor("Not confirmed"), phone.Screen);
+                Assert.DoesNotContain("Next check-in in", phone.Screen);
                 Assert.Contains(AndroidDevice.RunningServices, s => s.GetType().Name == "LocationService");
                 phone.Tap("End trip");
-                Assert.True(Until(() => TestServer.Store.Trips.Single(t => t.IDUser == me.ID).Complete != null));
+                Assert.True(Until(() => trip.Complete != null));
             }
         }
 

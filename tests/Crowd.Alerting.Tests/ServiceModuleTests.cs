@@ -113,6 +113,7 @@ namespace Crowd.Alerting.Tests
             Assert.Contains("opened: navigate:", phone.Screen);
             phone.Tap("Refuse");
             phone.Tap("Confirm");        // the reason is mandatory: the server keeps the status
+            Assert.Contains("Additional information", phone.Screen); // the form stays open until a reason is picked
             RequestServiceRec request;
             lock (TestServer.Store.Sync) request = TestServer.Store.RequestServices.Single(r => r.IDUser == requester.ID);
             Assert.Equal("RS_STATUS_SENT", request.StatusKey);
