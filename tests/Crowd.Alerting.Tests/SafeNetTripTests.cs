@@ -105,6 +105,11 @@ namespace Crowd.Alerting.Tests
             TapLast(phone, "button \"Add\"");
             Assert.DoesNotContain(TestServer.Store.Typologies, t => t.IdUser == me.ID); // a name is required
             phone.Type("\"Name\"", "School run");
+            phone.Type("\"Minutes\"", "1.5");
+            TapLast(phone, "button \"Add\"");
+            Assert.DoesNotContain(AndroidDevice.UnhandledErrors, e => true); // not a crash but a refusal
+            Assert.DoesNotContain(TestServer.Store.Typologies, t => t.IdUser == me.ID);
+            phone.Type("\"Minutes\"", "12");
             TapLast(phone, "button \"Add\"");
             Assert.True(phone.WaitFor("School run"), phone.Screen);
             var type = TestServer.Store.Typologies.Single(t => t.IdUser == me.ID);

@@ -3,6 +3,7 @@ using System.Globalization;
 using System.Linq;
 using System.Net.Http;
 using System.Text;
+using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using Crowd.Alerting.Server;
 using Xunit;
@@ -198,9 +199,13 @@ namespace Crowd.Alerting.Tests
         [Fact]
         public void OutsideTheTrialZoneTheModuleShowsTheSubscribePanelWhereAVoucherIsRefusedAndTheCheckoutNeverCompletes()
         {
+            var range = ((JsonArray)TestServer.Store.Seed["Parameters"]).Select(n => n.AsObject()).Single(p => (string)p["ParameterKey"] == "SAFE_INTERNET_DAY__RANGE_DATE");
+            var days = (string)range["ParameterValue"];
+            range["ParameterValue"] = days.Split('-')[0] + "-" + DateTime.Today.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
+            using var lastDay = new SafeNetTripTests.Restore(() => range["ParameterValue"] = days);
             using var phone = SignedIn(45.4642, 9.19); // Milan
             phone.Tap("Cyberbullying");
-            Assert.True(phone.WaitFor("Safer Internet Day"), phone.Screen); // the promotion, on these days
+            Assert.True(phone.WaitFor("Safer Internet Day"), phone.Screen); // the promotion, on its last day
             phone.Tap("Watch the video");
             phone.AssertOn("CyberVideoDetailPage");
             Assert.Contains("Free talk for the Safer Internet Day.", phone.Screen);
