@@ -138,6 +138,7 @@ namespace Crowd.Alerting.Pages.Monitoring
             {
                 DependencyService.Get<IForegroundService>().StopService1SAFENET();
             }
+            timerUpdateFollow?.Stop();
             await Navigation.PopModalAsync();
         }
 
