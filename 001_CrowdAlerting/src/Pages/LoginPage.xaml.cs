@@ -16,6 +16,8 @@ namespace Crowd.Alerting.Pages
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class LoginPage : BaseContentPage
     {
+        bool userInfoLoaded;
+
         public LoginPage()
         {
             InitializeComponent();
@@ -109,7 +111,11 @@ namespace Crowd.Alerting.Pages
             }
             else
             {
-                Settings.PersonalInfoAlreadySet = true;
+                // As on the splash page, a profile that could not be read leaves the flag unset.
+                if (userInfoLoaded)
+                {
+                    Settings.PersonalInfoAlreadySet = true;
+                }
                 LoaderView.IsVisible = false;
                 App.DoHome();
             }
@@ -127,11 +133,13 @@ namespace Crowd.Alerting.Pages
         /// </summary>
         async Task<bool> UserAddressIsNeeded()
         {
+            userInfoLoaded = false;
             using (var service = new ApiService())
             {
                 var response = await service.GetInfoUser();
                 if (response != null && response.IsValid && response.Data != null)
                 {
+                    userInfoLoaded = true;
                     return string.IsNullOrEmpty(response.Data.Address) || string.IsNullOrEmpty(response.Data.Email);
                 }
             }
