@@ -19,7 +19,7 @@ namespace Crowd.Alerting
         /// Refreshes the signed-in user's profile and download flags from the server. Always
         /// returns an empty string, so callers can only await it for its side effects on Settings.
         /// </summary>
-        public static async Task<string> Check2()
+        public static async Task<string> CheckUserInfoStartUp()
         {
             // With no stored telephone number there is no user to refresh, so no request is made
             // and nothing in Settings changes.

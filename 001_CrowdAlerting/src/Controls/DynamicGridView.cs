@@ -102,12 +102,12 @@ namespace Crowd.Alerting.Controls
 
             foreach (var item in value)
             {
-                // Despite the names, row holds the column index and column holds the row index,
-                // matching Add(view, left, top). With 3 per row, item 4 lands in column 1, row 1.
-                int row = line % self.ItemForRow;
-                int column = (int)Math.Floor((float)line / (float)self.ItemForRow);
+                // Add(view, left, top) takes the column first. With 3 per row, item 4 lands in
+                // column 1, row 1.
+                int column = line % self.ItemForRow;
+                int row = (int)Math.Floor((float)line / (float)self.ItemForRow);
                 View newView = self.ViewFor(item);
-                grid.Children?.Add(newView, row, column);
+                grid.Children?.Add(newView, column, row);
                 // A lone item spans every column.
                 if (value.Count == 1)
                 {

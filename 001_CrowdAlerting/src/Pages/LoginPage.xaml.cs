@@ -101,7 +101,7 @@ namespace Crowd.Alerting.Pages
             // Registers the push token for the user who just signed in.
             PushHelper.Shared.Settings_PushTokenDidChange(true);
             // The user's settings and consents, loaded as the splash loads them on each start.
-            await App.Check2();
+            await App.CheckUserInfoStartUp();
 
             // Then on as the splash page does for a signed-in user.
             if (!Settings.PersonalInfoAlreadySet && await UserAddressIsNeeded())

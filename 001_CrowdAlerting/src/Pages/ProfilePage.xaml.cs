@@ -22,7 +22,7 @@ namespace Crowd.Alerting.Pages
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ProfilePage : BaseContentPage
     {
-        ProfileViewMoxel ViewModel;
+        ProfileViewModel ViewModel;
         double SlideStepValue = 1;
         bool SliderUpdating = false;
 
@@ -40,7 +40,7 @@ namespace Crowd.Alerting.Pages
                 new TabOption() { Name = Language.GetStringByKey("Profile_TAB_General"), Key = "GENERAL" },
                 new TabOption() { Name = Language.GetStringByKey("Profile_TAB_Points"), Key =  "POINTS", IsSelected = goToPoints },
             };
-            BindingContext = ViewModel = new ProfileViewMoxel();
+            BindingContext = ViewModel = new ProfileViewModel();
             ViewModel.TabOptions = tabOptions;
             if (goToPoints)
             {

@@ -13,7 +13,7 @@ namespace Crowd.Alerting.Pages
         /// Shows the loader while all configs load; async void, so callers cannot await it and an
         /// exception from LoadAllConfigs is not returned to them.
         /// </summary>
-        private async void dla()
+        private async void LoadAllConfigsWithLoader()
         {
             LoaderView.IsVisible = true;  // muestro el loader
             await LoadAllConfigs();

@@ -55,7 +55,7 @@ namespace Crowd.Alerting.Pages
 
         /// <summary>
         /// The rooted/jailbroken flag is only honoured for a logged-in user. Without a login the
-        /// loading always goes ahead, and Check2 below gets another chance to block.
+        /// loading always goes ahead, and CheckUserInfoStartUp below gets another chance to block.
         /// </summary>
         void CheckPhoneStatus()
         {
@@ -120,8 +120,8 @@ namespace Crowd.Alerting.Pages
                 // translation loads below have a language to work with.
                 Settings.LanguageDesc = Language.Locale();
             }
-            string resultCheck = await App.Check2();
-            // "PHONECRITICAL" from Check2 is handled like a rooted or jailbroken device: only the
+            string resultCheck = await App.CheckUserInfoStartUp();
+            // "PHONECRITICAL" from CheckUserInfoStartUp is handled like a rooted or jailbroken device: only the
             // platform-specific alert is shown.
             if (resultCheck != "PHONECRITICAL")
             {

@@ -747,8 +747,8 @@ namespace Crowd.Alerting.Pages.Monitoring {
                         // The numeric ID is stored when it is present, and the display name only
                         // when the ID is null. For example, ID 3 stores "3", and ID null with the
                         // name "Other" stores "Other".
-                        string ciccio = item.ID.HasValue ? item.ID.Value.ToString() : item.Name;
-                        infoValues.Add(new KeyValue<string, string>() { ID = aiItem.Key, Name = ciccio });
+                        string comboValue = item.ID.HasValue ? item.ID.Value.ToString() : item.Name;
+                        infoValues.Add(new KeyValue<string, string>() { ID = aiItem.Key, Name = comboValue });
                         return true;
                     }
                 }

@@ -19,7 +19,7 @@ namespace Crowd.Alerting.ViewModels
 	/// Profile view model. Most properties start from the persisted Settings values, and each
 	/// update method writes back to Settings only after the server accepts the change.
 	/// </summary>
-	public class ProfileViewMoxel : BaseViewModel
+	public class ProfileViewModel : BaseViewModel
 	{
         private AppUser profileUser;
         public AppUser ProfileUser
