@@ -65,7 +65,7 @@ namespace Crowd.Alerting.Tests
 
         static string DeviceToken => AndroidDevice.PushToken;
 
-        // Job 1: the lists downloaded at the first start are reloaded from the device's cache at the next one.
+        // The lists downloaded at the first start are reloaded from the device's cache at the next one.
         [Fact]
         public void RestartWithoutServerReloadsTheListsFromTheCache()
         {
@@ -84,7 +84,7 @@ namespace Crowd.Alerting.Tests
             Assert.NotEmpty(App.Categories);
         }
 
-        // Job 1: the splash counts the registered users; a version below the server's minimum shows the store popup instead of going on.
+        // The splash counts the registered users; a version below the server's minimum shows the store popup instead of going on.
         [Fact]
         public void OutdatedVersionShowsTheStorePopup()
         {
@@ -108,7 +108,7 @@ namespace Crowd.Alerting.Tests
             finally { min["ParameterValue"] = old; }
         }
 
-        // Job 1: a signed-in user started from a tapped notification goes on to the map with that push.
+        // A signed-in user started from a tapped notification goes on to the map with that push.
         [Fact]
         public void StartFromANotificationOpensThePushOnTheMap()
         {
@@ -123,7 +123,7 @@ namespace Crowd.Alerting.Tests
             Assert.True(again.WaitFor("Road closed in the centre"), again.Screen);
         }
 
-        // Job 2: a wrong code is refused; the right one signs in, registers the push token and asks for personal data.
+        // A wrong code is refused; the right one signs in, registers the push token and asks for personal data.
         [Fact]
         public void SignInRefusesAWrongCodeThenRegistersThePushToken()
         {
@@ -147,7 +147,7 @@ namespace Crowd.Alerting.Tests
                 "the push token is registered for the user");
         }
 
-        // Job 3: e-mail checked per field, address from the suggestions, invitation link used, saved on the server.
+        // E-mail checked per field, address from the suggestions, invitation link used, saved on the server.
         [Fact]
         public void PersonalDataAreSavedWithTheInvitationCode()
         {
@@ -176,7 +176,7 @@ namespace Crowd.Alerting.Tests
             Eventually(() => user.InvitationUsed, "the invitation code is used");
         }
 
-        // Job 3: from the profile a taken user name is refused, a free one is saved, the newsletter switched off.
+        // From the profile a taken user name is refused, a free one is saved, the newsletter switched off.
         [Fact]
         public void ProfileEditRefusesATakenUserNameAndSavesAFreeOne()
         {
@@ -208,7 +208,7 @@ namespace Crowd.Alerting.Tests
             Assert.Equal("Via XX Settembre 1, Bergamo", user.Address);
         }
 
-        // Job 4: without consents the map shows the overlay; OK records the three dates.
+        // Without consents the map shows the overlay; OK records the three dates.
         [Fact]
         public void ConsentOverlayRecordsTheThreeDates()
         {
@@ -222,7 +222,7 @@ namespace Crowd.Alerting.Tests
             Assert.NotNull(user.FlagLicenseRestriction);
         }
 
-        // Job 5: resume refreshes the user and flags from the server.
+        // Resume refreshes the user and flags from the server.
         [Fact]
         public void ResumeRefreshesTheUserAndFlags()
         {
@@ -235,7 +235,7 @@ namespace Crowd.Alerting.Tests
             Assert.Equal(3, Crowd.Alerting.Helpers.Settings.AlertShowLimit);
         }
 
-        // Job 5: a user the server marks DELETED sees the block page on resume.
+        // A user the server marks DELETED sees the block page on resume.
         [Fact]
         public void DeletedUserSeesTheBlockPageOnResume()
         {
@@ -247,7 +247,7 @@ namespace Crowd.Alerting.Tests
             Assert.True(phone.WaitFor("Your account has been blocked."), phone.Screen);
         }
 
-        // Job 6: logout unregisters the device and shows the login screen.
+        // Logout unregisters the device and shows the login screen.
         [Fact]
         public void LogoutUnregistersTheDevice()
         {
@@ -259,7 +259,7 @@ namespace Crowd.Alerting.Tests
             Assert.Null(Crowd.Alerting.Helpers.Settings.UserLoggedIn);
         }
 
-        // Job 7: after confirmation the server deletes the account and the app logs out.
+        // After confirmation the server deletes the account and the app logs out.
         [Fact]
         public void DeleteMyAccountLogsOut()
         {

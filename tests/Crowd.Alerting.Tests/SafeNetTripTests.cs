@@ -14,12 +14,12 @@ using static Crowd.Alerting.Tests.TestServer;
 namespace Crowd.Alerting.Tests
 {
     /// <summary>Trusted contacts (SafeNet links), the user's own trips, following a trip, location tracking and
-    /// the foreground service that keeps a trip alive (issue 9).</summary>
+    /// the foreground service that keeps a trip alive.</summary>
     public class SafeNetTripTests
     {
         const string Lat = "45.6983", Lon = "9.6773"; // Bergamo, where the trip functions are enabled
 
-        // ---- trusted contacts (job 20) ----
+        // ---- trusted contacts ----
 
         [Fact]
         public void TrustedContactIsAddedByNumberAndApprovedFromThePush()
@@ -119,7 +119,7 @@ namespace Crowd.Alerting.Tests
             Assert.True(Until(() => !TestServer.Store.Typologies.Contains(type)));
         }
 
-        // ---- my trip (jobs 21, 37) ----
+        // ---- my trip ----
 
         [Fact]
         public void TripWithLetterIsAnsweredAndClosedWhileTheServiceRuns()
@@ -253,7 +253,7 @@ namespace Crowd.Alerting.Tests
             }
         }
 
-        // ---- following a trip (jobs 22, 37) ----
+        // ---- following a trip ----
 
         [Fact]
         public void FollowerAcceptsSeesTheAlarmAndStopsFollowing()
@@ -283,7 +283,7 @@ namespace Crowd.Alerting.Tests
             Assert.True(Until(() => !AndroidDevice.RunningServices.Any()));
         }
 
-        // ---- location (jobs 35, 36) ----
+        // ---- location ----
 
         [Fact]
         public void PositionWhileOpenMovesThePinAndShowsWhatIsAvailableThere()
