@@ -24,7 +24,6 @@ namespace Crowd.Alerting.Pages.Monitoring
     /// </summary>
     public partial class MonitoringFunctionPage : BaseContentPage
 	{
-        public int timerIntervallTotal = 10;     
 
         List<string> letterToView = new List<string>();
 
