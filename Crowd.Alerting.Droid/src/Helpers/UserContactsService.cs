@@ -82,10 +82,11 @@ namespace Crowd.Alerting.Droid.Helpers
                     {
                         string number = phoneCursor.GetString(phoneCursor.GetColumnIndex(projection[2]));
 
-                        // Spaces are stripped from the stored number before matching. For example,
-                        // "12 34" becomes "1234", which matches "+991234". An empty stored number
-                        // matches any currentPhone.
-                        if (currentPhone.EndsWith(number.Replace(" ", "")))
+                        // Spaces are stripped from the stored number before matching. It matches the
+                        // whole number, or the number without its international prefix ("+" and up to
+                        // three digits): "333 1234" matches "+393331234", but "1234" or "" does not.
+                        string storedNumber = number.Replace(" ", "");
+                        if (storedNumber.Length > 0 && currentPhone.EndsWith(storedNumber) && currentPhone.Length - storedNumber.Length <= 4)
                         {
                             contactList.Number = number;
                             contactList.Id = phoneCursor.GetString(phoneCursor.GetColumnIndex(projection[0]));

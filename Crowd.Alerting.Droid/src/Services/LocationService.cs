@@ -17,7 +17,7 @@ namespace Crowd.Alerting.Droid.Services
 
         const int NotificationId = 1001;
 
-        private IBinder binder = new LocalBinder();
+        private IBinder binder;
 
         private int TimerTimeout;
 
@@ -29,6 +29,7 @@ namespace Crowd.Alerting.Droid.Services
         public override void OnCreate()
         {
             base.OnCreate();
+            binder = new LocalBinder(this);
         }
 
         /// <summary>
@@ -85,17 +86,19 @@ namespace Crowd.Alerting.Droid.Services
     }
 
     /// <summary>
-    /// Creates one LocationService on the first getService call and returns that same instance
-    /// afterwards.
+    /// Hands a bound client the running LocationService that created it.
     /// </summary>
     public class LocalBinder : Binder
     {
         LocationService ls;
 
+        public LocalBinder(LocationService service)
+        {
+            ls = service;
+        }
+
         public LocationService getService()
         {
-            if (ls == null)
-                ls = new LocationService();
             return ls;
         }
     }
